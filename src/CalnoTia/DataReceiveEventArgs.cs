@@ -1,0 +1,47 @@
+using System;
+
+namespace CalnoTia {
+    public class DataReceiveEventArgs: EventArgs{
+        private byte[] _buffer;
+        public byte[] Buffer {
+            get {
+                return _buffer;
+            }
+        }
+        public string TemplateName;
+
+        private string _templateName;
+
+        /// <summary>
+        /// -1 means no inquiry id; only the (buffer, int) constructor sets another value.
+        /// </summary>
+        private int _inquiryId = -1;
+        public int InquiryId {
+            get {
+                return _inquiryId;
+            }
+        }
+
+        public string remoteAddress;
+
+        public DataReceiveEventArgs(byte[] buffer) {
+            _buffer = buffer;
+            _inquiryId = -1;
+        }
+
+        /// <summary>
+        /// The templateName argument is kept in the private _templateName, not in the public
+        /// TemplateName field.
+        /// </summary>
+        public DataReceiveEventArgs(byte[] buffer, string templateName) {
+            _buffer = buffer;
+            _templateName = templateName;
+        }
+
+        public DataReceiveEventArgs(byte[] buffer, int inquiryId) {
+            _buffer = buffer;
+            _inquiryId = inquiryId;
+        }
+
+    }
+}
