@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
-using SeltetecPrinter;
 using CalnoTia;
 using System.Drawing;
 

@@ -41,7 +41,7 @@ namespace BelvaTra
         /// Builds a label test device. Model, firmware and serial share one random string, and the
         /// port name reuses its first five digits.
         /// </summary>
-        private DeviceInfo makeUdpLabelTestDevice()
+        internal DeviceInfo makeUdpLabelTestDevice()
         {
             String imsiString = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();
@@ -61,7 +61,7 @@ namespace BelvaTra
             device.TestDevice = true;
             return device;
         }
-        private DeviceInfo makeUdpPosTestDevice()
+        internal DeviceInfo makeUdpPosTestDevice()
         {
             String imsiString = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();
@@ -80,7 +80,7 @@ namespace BelvaTra
             return device;
         }
    
-        private DeviceInfo makeUdpBgtTestDevice()
+        internal DeviceInfo makeUdpBgtTestDevice()
         {
             String imsiString = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();

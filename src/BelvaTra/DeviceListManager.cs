@@ -1,0 +1,152 @@
+using System.Collections.Generic;
+using System.Threading;
+using CalnoTia;
+
+namespace BelvaTra
+{
+    /// <summary>
+    /// The registered printers, one DeviceManager each, in registration order. A timer polls the
+    /// status of every running service each Settings.UpdateCycle seconds.
+    /// </summary>
+    public class DeviceListManager
+    {
+        private List<DeviceManager> devices = new List<DeviceManager>();
+        private Timer updateTimer;
+
+        public int Count
+        {
+            get { lock (devices) { return devices.Count; } }
+        }
+
+        public DeviceManager this[int index]
+        {
+            get { lock (devices) { return devices[index]; } }
+        }
+
+        /// <summary>
+        /// null for a serial number that is not in the list.
+        /// </summary>
+        public DeviceManager this[string serialNumber]
+        {
+            get
+            {
+                lock (devices)
+                {
+                    return devices.Find(dm => dm.SerialNumber == serialNumber);
+                }
+            }
+        }
+
+        private SettingManager Settings
+        {
+            get { return BCSingleton<BCMMainService>.Get().Settings; }
+        }
+
+        public void init()
+        {
+            foreach (string serialNumber in Settings.GetSerialNumberList())
+            {
+                if (serialNumber == "") continue;
+                DeviceInfo devInfo = Settings.GetDeviceInfo(serialNumber);
+                if (devInfo != null && this[serialNumber] == null)
+                {
+                    lock (devices) { devices.Add(new DeviceManager(devInfo)); }
+                }
+            }
+            runUpdateTimer();
+        }
+
+        public void Add(DeviceInfo devInfo)
+        {
+            Settings.SaveDeviceInfo(devInfo);
+            DeviceManager old = this[devInfo.SerialNumber];
+            lock (devices)
+            {
+                if (old != null) devices.Remove(old);
+                devices.Add(new DeviceManager(devInfo));
+            }
+        }
+
+        public void Remove(string serialNumber)
+        {
+            DeviceManager dm = this[serialNumber];
+            if (dm == null) return;
+            dm.stopService();
+            lock (devices) { devices.Remove(dm); }
+            Settings.RemoveDevice(serialNumber);
+        }
+
+        public void RemoveAll()
+        {
+            List<DeviceManager> all;
+            lock (devices) { all = new List<DeviceManager>(devices); }
+            foreach (DeviceManager dm in all)
+            {
+                Remove(dm.SerialNumber);
+            }
+        }
+
+        public bool RunService(string serialNumber)
+        {
+            DeviceManager dm = this[serialNumber];
+            return dm != null && dm.RunService();
+        }
+
+        public void StopService(string serialNumber)
+        {
+            DeviceManager dm = this[serialNumber];
+            if (dm != null) dm.stopService();
+        }
+
+        public void StopServiceAll()
+        {
+            List<DeviceManager> all;
+            lock (devices) { all = new List<DeviceManager>(devices); }
+            foreach (DeviceManager dm in all)
+            {
+                dm.stopService();
+            }
+        }
+
+        public void runUpdateTimer()
+        {
+            int period = Settings.UpdateCycle * 1000;
+            if (updateTimer == null)
+                updateTimer = new Timer(updateTimer_Tick, null, period, period);
+            else
+                updateTimer.Change(period, period);
+        }
+
+        private void updateTimer_Tick(object state)
+        {
+            BCMMainService service = BCSingleton<BCMMainService>.Get();
+            List<DeviceManager> all;
+            lock (devices) { all = new List<DeviceManager>(devices); }
+            foreach (DeviceManager dm in all)
+            {
+                bool testDevice = service.TestMode && dm.Info.TestDevice;
+                if (dm.ServerConnected && (dm.PrinterConnected || testDevice))
+                {
+                    try
+                    {
+                        dm.UpdatePrinterStatus(-1);
+                    }
+                    catch (System.Exception e)
+                    {
+                        System.Console.WriteLine(dm.Info.ModelName + " status update failed: " + e.Message);
+                    }
+                }
+            }
+        }
+
+        public void destory()
+        {
+            if (updateTimer != null)
+            {
+                updateTimer.Dispose();
+                updateTimer = null;
+            }
+            StopServiceAll();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CalnoTia {
+    public class BCEventArgs : EventArgs {
+        public string Data;
+
+        public BCEventArgs(string data) {
+            Data = data;
+        }
+    }
+}
