@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
+using System.Linq;
 using CalnoTia;
 
 namespace BelvaTra
@@ -176,7 +177,6 @@ namespace BelvaTra
             // Printer output is forwarded only while a listener exists; otherwise it is dropped.
             if (listener != null)
             {
-                byte funcCode = e.Buffer[3];
                 listener.send(e.Buffer);
             }
         }
@@ -521,7 +521,7 @@ namespace BelvaTra
 
             if (service.TestMode && devInfo.TestDevice)
             {
-                string jsonStr = devInfo.makeJsonLanSettings(e.Buffer, -1);
+                string jsonStr = devInfo.makeJsonLanSettings(e.Buffer.Skip(4).ToArray(), -1);
                 devInfo.saveLanSettingToRegistry(jsonStr);
             }
             else if (printer != null)
@@ -547,7 +547,7 @@ namespace BelvaTra
 
             if (service.TestMode && devInfo.TestDevice)
             {
-                string jsonStr = devInfo.makeJsonWlanSettings(e.Buffer, -1);
+                string jsonStr = devInfo.makeJsonWlanSettings(e.Buffer.Skip(4).ToArray(), -1);
                 devInfo.saveWLanSettingToRegistry(jsonStr);
             }
             else if (printer != null)

@@ -637,6 +637,7 @@ namespace BelvaTra
                 if (service.ServerState == 1)
                 {
                     String serialNumber = service.DeviceList[deviceConnectorIndex++].SerialNumber;
+                    service.DeviceList.RunService(serialNumber);
                 }
                 else
                 {

@@ -855,7 +855,7 @@ namespace BelvaTra
                 else if (messageId == BCMConst.XPM_SEND_JSON_BGT_CUSTOM_INIT)
                 {
                     responseMessageId += 1;
-                    bytePacket[3] = 0xF7;
+                    bytePacket[3] = 0xF8;
                 }
                 else
                 {
@@ -935,14 +935,14 @@ namespace BelvaTra
                 else
                 {
                     resultString = "invalid crc";
-                    this.sendResponseJsonSetting(BCMConst.POS_RECEIVE_FIRMWARE_GAZA, resultString);
+                    this.sendReceiveGazaFirmware(inquiryId, resultString);
                 }
             }
             catch (BCException ex)
             {
                 Console.WriteLine(this.devInfo.ModelName + " failed send to printer");
                 resultString = "fail";
-                this.sendResponseJsonSetting(BCMConst.POS_RECEIVE_FIRMWARE_GAZA, resultString);
+                this.sendReceiveGazaFirmware(inquiryId, resultString);
             }
         }
 

@@ -144,7 +144,7 @@ namespace BelvaTra
                 return devInfo;
             }
 
-            devInfo = new DeviceInfo();
+            devInfo = new DeviceInfo(serialNumber);
             RegistryKey regKey = GetRegKey(BCMMainService.Get().RegPath + "\\" + serialNumber);
 
             JsonHelper jsonHelper = new JsonHelper();

@@ -48,7 +48,7 @@ namespace BelvaTra
             jsonhelper.addKeyValue("model_name", "U-Label-" + imsiString.Substring(0, 5));
             jsonhelper.addKeyValue("fw_version", "V30.30 EMUL " + imsiString.Substring(0, 6));
             jsonhelper.addKeyValue("serial_number", "LABEL0U" + imsiString);
-            DeviceInfo device = new DeviceInfo();
+            DeviceInfo device = new DeviceInfo("LABEL0U" + imsiString);
             device.SetInformation(jsonhelper.makeJsonString());
             device.PortName = "UDP" + imsiString.Substring(0, 5);
             device.PortType = DeviceProtocolCode.ETHERNET_UDP;
@@ -68,7 +68,7 @@ namespace BelvaTra
             jsonhelper.addKeyValue("model_name", "U-POS-" + imsiString.Substring(0, 5));
             jsonhelper.addKeyValue("fw_version", "V50.50 EMUL " + imsiString.Substring(0, 6));
             jsonhelper.addKeyValue("serial_number", "POS000U" + imsiString);
-            DeviceInfo device = new DeviceInfo();
+            DeviceInfo device = new DeviceInfo("POS000U" + imsiString);
             device.SetInformation(jsonhelper.makeJsonString());
 
             device.PortName = "UDP" + imsiString.Substring(0, 5);
@@ -88,7 +88,7 @@ namespace BelvaTra
             jsonhelper.addKeyValue("fw_version", "V40.40 EMUL " + imsiString.Substring(0, 6));
             jsonhelper.addKeyValue("bgt_fw_version", "V99.99 BGT " + imsiString.Substring(0, 6));
             jsonhelper.addKeyValue("serial_number", "BGT000U" + imsiString);
-            DeviceInfo device = new DeviceInfo();
+            DeviceInfo device = new DeviceInfo("BGT000U" + imsiString);
             device.SetInformation(jsonhelper.makeJsonString());
             device.PortName = "UDP" + imsiString.Substring(0, 5);
             device.PortType = DeviceProtocolCode.ETHERNET_UDP;

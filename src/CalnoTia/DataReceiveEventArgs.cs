@@ -29,13 +29,9 @@ namespace CalnoTia {
             _inquiryId = -1;
         }
 
-        /// <summary>
-        /// The templateName argument is kept in the private _templateName, not in the public
-        /// TemplateName field.
-        /// </summary>
         public DataReceiveEventArgs(byte[] buffer, string templateName) {
             _buffer = buffer;
-            _templateName = templateName;
+            TemplateName = templateName;
         }
 
         public DataReceiveEventArgs(byte[] buffer, int inquiryId) {
