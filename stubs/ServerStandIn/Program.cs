@@ -45,7 +45,7 @@ static class ServerStandIn
 {
     const string CHACHA12 = "ChaCha12";
     static string privateKey, publicKey;
-    static readonly Dictionary<string, string> authKeys = new Dictionary<string, string>();
+    static readonly Dictionary<string, string> authKeys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     static readonly Random random = new Random();
     static volatile Agent current;
     static volatile bool pause;

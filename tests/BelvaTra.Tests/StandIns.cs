@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelvaTra;
+using CalnoTia;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BelvaTra.Tests
+{
+    /// <summary>A stand-in of stubs/ run as a peer process; its output is kept line by line.</summary>
+    public sealed class StandIn : IDisposable
+    {
+        public static readonly string Root = FindRoot();
+        private readonly Process process;
+        private readonly List<string> lines = new List<string>();
+
+        public StandIn(string name, string args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono",
+                Path.Combine(Root, "stubs", name, "bin", "Debug", "net48", name + ".exe") + " " + args)
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+            };
+            process = Process.Start(info);
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            WaitFor("listening");
+        }
+
+        private static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "build.sh"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        public void Send(string command)
+        {
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+        }
+
+        /// <summary>The first line, from index 'from' on, that holds the text.</summary>
+        public string WaitFor(string text, int from = 0, int timeoutMs = 15000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < timeoutMs)
+            {
+                lock (lines)
+                {
+                    string found = lines.Skip(from).FirstOrDefault(l => l.Contains(text));
+                    if (found != null) return found;
+                }
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException("no '" + text + "' in:\n" + string.Join("\n", Lines.Skip(from)));
+        }
+
+        public int Count { get { lock (lines) return lines.Count; } }
+
+        public List<string> Lines { get { lock (lines) return new List<string>(lines); } }
+
+        /// <summary>Sends a command and returns the first new line that holds the text.</summary>
+        public string Ask(string command, string text, int timeoutMs = 15000)
+        {
+            int from = Count;
+            Send(command);
+            return WaitFor(text, from, timeoutMs);
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (InvalidOperationException) { }
+        }
+    }
+
+    public static class Helpers
+    {
+        public static BCMMainService Service { get { return BCSingleton<BCMMainService>.Get(); } }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(target, args);
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .GetValue(target);
+        }
+
+        public static void WaitUntil(Func<bool> condition, int timeoutMs = 15000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > timeoutMs) throw new TimeoutException();
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+    }
+
+    /// <summary>
+    /// One server stand-in (port 10091) and one printer stand-in (port 9201) for the whole run;
+    /// the agent's server is set to them, and no printer is registered at the start.
+    /// </summary>
+    public sealed class Peers : IDisposable
+    {
+        public const string Serial = "STANDIN0001";
+        public const string Model = "SLP-STANDIN";
+        public readonly StandIn Server = new StandIn("ServerStandIn", "10091");
+        public readonly StandIn Printer = new StandIn("PrinterStandIn", "9201 " + Model + " " + Serial + " 30");
+
+        public Peers()
+        {
+            Console.SetOut(new StreamWriter("/tmp/agent.log") { AutoFlush = true }); // DEBUG
+            Environment.SetEnvironmentVariable("BELVATRA_PRINTERS", "127.0.0.1:9201");
+            Helpers.Service.Settings.SaveServerInfo("127.0.0.1", "10091");
+            Helpers.Service.InitDeviceList();
+            Helpers.Service.DeviceList.RemoveAll();
+            Helpers.Service.UpdateServerState();
+        }
+
+        /// <summary>Registers the printer stand-in and starts its service, as jobs 4 and 5 do.</summary>
+        public DeviceManager LoggedIn()
+        {
+            DeviceManager dm = Helpers.Service.DeviceList[Serial];
+            if (dm != null && dm.ServerConnected) return dm;
+            if (dm == null)
+            {
+                DeviceInfo devInfo = new DeviceInfo { PortType = DeviceProtocolCode.ETHERNET, PortName = "127.0.0.1:9201" };
+                PrinterConnector printer = new PrinterConnector(true);
+                Assert.True(printer.connect(devInfo.PortType, devInfo.PortName, 0, false));
+                Assert.True(devInfo.SetInformation(printer.readXPMInfo(PRINTER_XPM_INFO.GET_PRINTER_INFO, -1, 3000)));
+                printer.disconnect();
+                Helpers.Service.AddDeviceList(devInfo);
+            }
+            int from = Server.Count;
+            Assert.True(Helpers.Service.DeviceList.RunService(Serial));
+            Server.WaitFor(Serial + " logged in", from);
+            dm = Helpers.Service.DeviceList[Serial];
+            Helpers.WaitUntil(() => dm.ServerConnected);
+            return dm;
+        }
+
+        public void Dispose()
+        {
+            Helpers.Service.DeviceList.RemoveAll();
+            Server.Dispose();
+            Printer.Dispose();
+        }
+    }
+
+    [CollectionDefinition("peers")]
+    public class PeersCollection : ICollectionFixture<Peers> { }
+}
