@@ -24,7 +24,8 @@ namespace BelvaTra
         }
 
         /// <summary>
-        /// null for a serial number that is not in the list.
+        /// null for a serial number that is not in the list. Serial numbers are the registry's key
+        /// names, which compare without case.
         /// </summary>
         public DeviceManager this[string serialNumber]
         {
@@ -32,7 +33,7 @@ namespace BelvaTra
             {
                 lock (devices)
                 {
-                    return devices.Find(dm => dm.SerialNumber == serialNumber);
+                    return devices.Find(dm => string.Equals(dm.SerialNumber, serialNumber, System.StringComparison.OrdinalIgnoreCase));
                 }
             }
         }

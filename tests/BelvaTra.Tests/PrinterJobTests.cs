@@ -28,8 +28,8 @@ namespace BelvaTra.Tests
             Call(panel, "btn_ok_Click", null, null);
 
             Assert.Equal(Peers.Model, Service.DeviceList[Peers.Serial].Info.ModelName);
-            Assert.Contains(Peers.Serial.ToLower(), Service.Settings.GetSerialNumberList().Select(s => s.ToLower()));
-            Assert.Equal(Peers.Model, Service.Settings.GetDeviceInfo(Peers.Serial).ModelName);
+            string stored = Service.Settings.GetSerialNumberList().Single(s => s.ToLower() == Peers.Serial.ToLower());
+            Assert.Equal(Peers.Model, Service.Settings.GetDeviceInfo(stored).ModelName);
         }
 
         [Fact]

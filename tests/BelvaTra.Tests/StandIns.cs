@@ -58,6 +58,8 @@ namespace BelvaTra.Tests
                     string found = lines.Skip(from).FirstOrDefault(l => l.Contains(text));
                     if (found != null) return found;
                 }
+                // Cards update through Control.Invoke, so the test thread keeps pumping messages.
+                Application.DoEvents();
                 Thread.Sleep(50);
             }
             throw new TimeoutException("no '" + text + "' in:\n" + string.Join("\n", Lines.Skip(from)));
@@ -123,6 +125,9 @@ namespace BelvaTra.Tests
         public Peers()
         {
             Console.SetOut(new StreamWriter("/tmp/agent.log") { AutoFlush = true }); // DEBUG
+            // The test runner's own threads come from the pool; TcpHelper's one-second connect
+            // wait needs a free pool thread to complete.
+            ThreadPool.SetMinThreads(16, 16);
             Environment.SetEnvironmentVariable("BELVATRA_PRINTERS", "127.0.0.1:9201");
             Helpers.Service.Settings.SaveServerInfo("127.0.0.1", "10091");
             Helpers.Service.InitDeviceList();
@@ -150,6 +155,13 @@ namespace BelvaTra.Tests
             dm = Helpers.Service.DeviceList[Serial];
             Helpers.WaitUntil(() => dm.ServerConnected);
             return dm;
+        }
+
+        /// <summary>Forgets the printers in memory, as a restart does; the registry keeps them.</summary>
+        public void Restart()
+        {
+            Helpers.Service.DeviceList.StopServiceAll();
+            Helpers.Field<List<DeviceManager>>(Helpers.Service.DeviceList, "devices").Clear();
         }
 
         public void Dispose()
