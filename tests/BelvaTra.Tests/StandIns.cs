@@ -36,7 +36,7 @@ namespace BelvaTra.Tests
 
         private static string FindRoot()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.GetDirectoryName(typeof(StandIn).Assembly.Location);
             while (!File.Exists(Path.Combine(dir, "build.sh"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
@@ -124,10 +124,9 @@ namespace BelvaTra.Tests
 
         public Peers()
         {
-            Console.SetOut(new StreamWriter("/tmp/agent.log") { AutoFlush = true }); // DEBUG
-            // The test runner's own threads come from the pool; TcpHelper's one-second connect
-            // wait needs a free pool thread to complete.
-            ThreadPool.SetMinThreads(16, 16);
+            // Tests run on several runner threads that stop pumping when they end; without this a
+            // control created in one test leaves its thread's context to later async work.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             Environment.SetEnvironmentVariable("BELVATRA_PRINTERS", "127.0.0.1:9201");
             Helpers.Service.Settings.SaveServerInfo("127.0.0.1", "10091");
             Helpers.Service.InitDeviceList();
