@@ -5,7 +5,7 @@
 // Commands:
 //   <id>                         3000-3099 / 5000-5099 request with a fresh inquiry id
 //   2100                         alive check
-//   <id> <file>                  3100, 3102, 3104 and 4000-4014: the file's bytes (inquiry id + data + checksum)
+//   <id> <file> [badcrc]         3100, 3102, 3104 and 4000-4014: the file's bytes (inquiry id + data + checksum)
 //   <id> <json>                  3300-3316: enciphered JSON, bes_inquiry_id added
 //   3200 <record> <schedule>     schedule register
 //   3203 <record> <schedule> <json>  schedule start
@@ -292,9 +292,12 @@ static class ServerStandIn
         else if (msgId == BCMConst.XPM_SEND_CONFIGURATION || msgId == BCMConst.XPM_SEND_LAN || msgId == BCMConst.XPM_SEND_WIRELESS_LAN
             || (msgId >= 4000 && msgId <= 4014))
         {
-            byte[] data = File.ReadAllBytes(argument.Trim());
+            string[] args = argument.Trim().Split(' ');
+            byte[] data = File.ReadAllBytes(args[0]);
             int sum = data.Sum(b => (int)b) % 256;
-            agent.Send(msgId, WithInquiryId(inquiryId, data.Concat(new[] { (byte)(256 - sum) }).ToArray()));
+            // "badcrc" after the file name sends a wrong checksum byte.
+            byte checksum = (byte)(256 - sum + (args.Length > 1 && args[1] == "badcrc" ? 1 : 0));
+            agent.Send(msgId, WithInquiryId(inquiryId, data.Concat(new[] { checksum }).ToArray()));
         }
         else if (msgId >= BCMConst.XPM_SEND_JSON_CONFIGURATION && msgId <= BCMConst.XPM_SEND_JSON_BGT_CUSTOM_INIT)
         {

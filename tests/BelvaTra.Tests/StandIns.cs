@@ -127,6 +127,9 @@ namespace BelvaTra.Tests
             // Tests run on several runner threads that stop pumping when they end; without this a
             // control created in one test leaves its thread's context to later async work.
             WindowsFormsSynchronizationContext.AutoInstall = false;
+            // The runner's threads come from the pool; TcpHelper's one-second connect wait needs
+            // a free pool thread to complete in.
+            ThreadPool.SetMinThreads(16, 16);
             Environment.SetEnvironmentVariable("BELVATRA_PRINTERS", "127.0.0.1:9201");
             Helpers.Service.Settings.SaveServerInfo("127.0.0.1", "10091");
             Helpers.Service.InitDeviceList();
@@ -147,6 +150,10 @@ namespace BelvaTra.Tests
                 Assert.True(devInfo.SetInformation(printer.readXPMInfo(PRINTER_XPM_INFO.GET_PRINTER_INFO, -1, 3000)));
                 printer.disconnect();
                 Helpers.Service.AddDeviceList(devInfo);
+            }
+            else
+            {
+                Helpers.Service.DeviceList.StopService(Serial);
             }
             int from = Server.Count;
             Assert.True(Helpers.Service.DeviceList.RunService(Serial));
