@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -102,6 +103,29 @@ namespace BelvaTra.Tests
             {
                 peers.Printer.Send("status normal");
                 Service.Settings.SaveUpdateCycle(30);
+            }
+        }
+
+        [Fact]
+        public void StatusMapsToThreeLevelsAndIsReportedOnlyOnChange()
+        {
+            DeviceManager dm = peers.LoggedIn();
+            try
+            {
+                foreach (var expected in new[] { Tuple.Create("near end", PrinterStatus.WARNING), Tuple.Create("paper empty", PrinterStatus.ERROR), Tuple.Create("printing", PrinterStatus.NOMAL) })
+                {
+                    peers.Printer.Ask("status " + expected.Item1, "status is now");
+                    int from = peers.Server.Count;
+                    dm.UpdatePrinterStatus(-1);
+                    Assert.Equal(expected.Item2, dm.PrinterStatus);
+                    dm.UpdatePrinterStatus(-1);
+                    peers.Server.Ask("2100", "MDM_RESPONSE_ALIVE_CHECK");
+                    Assert.Single(peers.Server.Lines.Skip(from), l => l.Contains("SLCS_RESPONSE_PSBL"));
+                }
+            }
+            finally
+            {
+                peers.Printer.Send("status normal");
             }
         }
     }
