@@ -107,6 +107,15 @@ namespace BelvaTra.Tests
         }
 
         [Fact]
+        public void FilePushesWithABadChecksumOrLengthAreRefused()
+        {
+            peers.LoggedIn();
+            Assert.Contains("invalid data length", peers.Server.Ask("3102 " + File(new byte[10]), "XPM_RECEIVE_LAN"));
+            Assert.Contains("invalid crc", peers.Server.Ask("3102 " + File(new byte[29]) + " badcrc", "XPM_RECEIVE_LAN"));
+            Assert.Contains("invalid crc", peers.Server.Ask("4000 " + File(Encoding.ASCII.GetBytes("TS'A'")) + " badcrc", "SLCS_RECEIVE_TEMPLATE"));
+        }
+
+        [Fact]
         public void StatusMapsToThreeLevelsAndIsReportedOnlyOnChange()
         {
             DeviceManager dm = peers.LoggedIn();

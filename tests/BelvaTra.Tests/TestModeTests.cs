@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
+using CalnoTia;
 using System.Windows.Forms;
 using BelvaTra;
 using Xunit;
@@ -57,6 +59,28 @@ namespace BelvaTra.Tests
                 form.Dispose();
                 Service.TestMode = false;
                 Service.DeviceList.RemoveAll();
+            }
+        }
+
+        [Fact]
+        public void UdpRegistrationRefusesAShortOrForeignRequest()
+        {
+            UdpEmulator emulator = new UdpEmulator();
+            string serial = Field<DeviceInfo>(emulator, "slcsTestDevice").SerialNumber;
+            int added = 0;
+            EventHandler<DeviceEventArgs> handler = (s, e) => added++;
+            Service.deviceUdpAdded += handler;
+            try
+            {
+                byte[] tag = Encoding.ASCII.GetBytes("__[BMM]__[SVR_SET]\0");
+                Call(emulator, "udp_DataReceived", null, new DataReceiveEventArgs(tag.Concat(new byte[16]).ToArray()));
+                Call(emulator, "udp_DataReceived", null, new DataReceiveEventArgs(tag.Concat(new byte[17]).Concat(Encoding.ASCII.GetBytes("X" + serial + "\0")).ToArray()));
+                Assert.Equal(0, added);
+                Assert.False(Field<bool>(emulator, "addingDevice"));
+            }
+            finally
+            {
+                Service.deviceUdpAdded -= handler;
             }
         }
     }
