@@ -70,7 +70,11 @@ static class PrinterStandIn
             while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
             {
                 byte[] reply = Answer(buffer.Take(read).ToArray());
-                if (reply != null) stream.Write(reply, 0, reply.Length);
+                if (reply == null) continue;
+                // A printer takes a moment to answer; the agent's write marks its port busy until
+                // the write call returns.
+                Thread.Sleep(20);
+                stream.Write(reply, 0, reply.Length);
             }
         }
         catch (Exception ex)

@@ -47,7 +47,10 @@ namespace BelvaTra.Tests
         public void Job06_RelayCarriesJobsAndReplies()
         {
             peers.LoggedIn();
-            using (TcpClient client = new TcpClient("127.0.0.1", 9100))
+            // The relay binds its port on its own thread, just after the service starts.
+            TcpClient client = null;
+            WaitUntil(() => { try { client = new TcpClient("127.0.0.1", 9100); return true; } catch (SocketException) { return false; } });
+            using (client)
             {
                 NetworkStream stream = client.GetStream();
                 int from = peers.Printer.Count;
