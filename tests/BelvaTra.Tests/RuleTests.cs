@@ -51,6 +51,17 @@ namespace BelvaTra.Tests
 
             connector.loginState = LOGIN_STATE.SESSION_READY;
             Assert.False((bool)Call(connector, "checkIntegrity", packet));
+
+            // Once logged in, an unknown message is passed over, a partial one waits for the
+            // rest, and a bad header ends the session.
+            DeviceInfo info = new DeviceInfo();
+            connector.setDeviceInfo(ref info);
+            connector.loginState = LOGIN_STATE.COMPLETED;
+            Assert.True((bool)Call(connector, "processPacket", PacketHelper.make(2999, new byte[4])));
+            Assert.True((bool)Call(connector, "processPacket", PacketHelper.make(2999, new byte[8]).Take(10).ToArray()));
+            Assert.Equal(8L, Field<long>(connector, "requireSize"));
+            Field<List<byte>>(connector, "recvTempQ").Clear();
+            Assert.False((bool)Call(connector, "processPacket", new byte[] { 0x28, 0x00, 1, 0, 0, 0, 0, 0 }));
         }
 
         [Fact]
