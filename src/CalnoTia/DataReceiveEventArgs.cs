@@ -10,8 +10,6 @@ namespace CalnoTia {
         }
         public string TemplateName;
 
-        private string _templateName;
-
         /// <summary>
         /// -1 means no inquiry id; only the (buffer, int) constructor sets another value.
         /// </summary>
