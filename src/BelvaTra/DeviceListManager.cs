@@ -79,12 +79,18 @@ namespace BelvaTra
 
         public void RemoveAll()
         {
-            List<DeviceManager> all;
-            lock (devices) { all = new List<DeviceManager>(devices); }
-            foreach (DeviceManager dm in all)
+            foreach (DeviceManager dm in snapshot())
             {
                 Remove(dm.SerialNumber);
             }
+        }
+
+        /// <summary>
+        /// A copy to walk while services start, stop or leave the list.
+        /// </summary>
+        private List<DeviceManager> snapshot()
+        {
+            lock (devices) { return new List<DeviceManager>(devices); }
         }
 
         public bool RunService(string serialNumber)
@@ -101,9 +107,7 @@ namespace BelvaTra
 
         public void StopServiceAll()
         {
-            List<DeviceManager> all;
-            lock (devices) { all = new List<DeviceManager>(devices); }
-            foreach (DeviceManager dm in all)
+            foreach (DeviceManager dm in snapshot())
             {
                 dm.stopService();
             }
@@ -121,9 +125,7 @@ namespace BelvaTra
         private void updateTimer_Tick(object state)
         {
             BCMMainService service = BCSingleton<BCMMainService>.Get();
-            List<DeviceManager> all;
-            lock (devices) { all = new List<DeviceManager>(devices); }
-            foreach (DeviceManager dm in all)
+            foreach (DeviceManager dm in snapshot())
             {
                 bool testDevice = service.TestMode && dm.Info.TestDevice;
                 if (dm.ServerConnected && (dm.PrinterConnected || testDevice))
