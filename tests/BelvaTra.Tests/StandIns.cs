@@ -146,12 +146,12 @@ namespace BelvaTra.Tests
             if (dm != null && dm.ServerConnected) return dm;
             if (dm == null)
             {
+                // Added the way job 4 adds it, through the add panel.
                 DeviceInfo devInfo = new DeviceInfo { PortType = DeviceProtocolCode.ETHERNET, PortName = "127.0.0.1:9201" };
-                PrinterConnector printer = new PrinterConnector(true);
-                Assert.True(printer.connect(devInfo.PortType, devInfo.PortName, 0, false));
-                Assert.True(devInfo.SetInformation(printer.readXPMInfo(PRINTER_XPM_INFO.GET_PRINTER_INFO, -1, 3000)));
-                printer.disconnect();
-                Helpers.Service.AddDeviceList(devInfo);
+                UC_DeviceAddPanel panel = new UC_DeviceAddPanel();
+                panel.setInfo(ref devInfo);
+                Helpers.Call(panel, "btn_ok_Click", null, EventArgs.Empty);
+                Assert.NotNull(Helpers.Service.DeviceList[Serial]);
             }
             else
             {
