@@ -381,6 +381,10 @@ namespace BelvaTra
                     // leads to skips the message.
                     if ((UserControl)displayPanelStack.Last() == pn_Message)
                     { displayPanelStack.RemoveAt(displayPanelStack.Count - 1); }
+                    if (newPanel == pn_Cfg)
+                    {
+                        pn_Cfg.loadSettings();
+                    }
                     newPanel.Visible = true;
                     displayPanelStack.Add(newPanel);
                 }

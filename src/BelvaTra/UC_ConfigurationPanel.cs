@@ -25,7 +25,13 @@ namespace BelvaTra
             lb_port.Text = StringLib.ServerPort;
             lb_cycle.Text = StringLib.UpdateCycle;
             btn_save.Text = StringLib.Save;
+        }
 
+        /// <summary>
+        /// 패널을 보일 때마다 저장된 설정을 상자에 채운다.
+        /// </summary>
+        public void loadSettings()
+        {
             tb_address.Text = mainService.Settings.ServerAddress;
             tb_port.Text = mainService.Settings.ServerPort.ToString();
             tb_cycle.Text = mainService.Settings.UpdateCycle.ToString();
