@@ -36,27 +36,46 @@ namespace BelvaTra
         }
 
         /// <summary>
-        /// 프린터에 연결해 GET_PRINTER_INFO를 읽고, 읽은 정보로 장치를 등록한다.
+        /// 프린터에 연결해 GET_PRINTER_INFO를 읽고, 시리얼 번호로 만든 장치 정보(PC의 IP, MAC)로 등록한다.
         /// </summary>
         private void btn_ok_Click(object sender, EventArgs e)
         {
             clearMessage();
-            bool result = false;
+            DeviceInfo device = null;
             PrinterConnector printer = new PrinterConnector(true);
             if (printer.connect(deviceInfo.PortType, deviceInfo.PortName, 0, false))
             {
                 string info = printer.readXPMInfo(PRINTER_XPM_INFO.GET_PRINTER_INFO, -1, 3000);
-                result = deviceInfo.SetInformation(info);
                 printer.disconnect();
+                if (deviceInfo.SetInformation(info))
+                {
+                    device = new DeviceInfo(deviceInfo.SerialNumber);
+                    device.SetInformation(info);
+                    device.PortType = deviceInfo.PortType;
+                    device.PortName = deviceInfo.PortName;
+                    device.ConnectionType = connectionType(deviceInfo.PortType);
+                }
             }
 
-            if (result)
+            if (device != null)
             {
-                BCSingleton<BCMMainService>.Get().AddDeviceList(deviceInfo);
+                BCSingleton<BCMMainService>.Get().AddDeviceList(device);
             }
             else
             {
                 lb_message.Text = StringLib.FailedSetPrinterInfo;
+            }
+        }
+
+        private static string connectionType(int portType)
+        {
+            switch (portType)
+            {
+                case DeviceProtocolCode.USB: return BCMConst.CONN_TYPE_XCM_USB;
+                case DeviceProtocolCode.SERIAL: return BCMConst.CONN_TYPE_XCM_SERIAL;
+                case DeviceProtocolCode.PARALLEL: return BCMConst.CONN_TYPE_XCM_PARALLEL;
+                case DeviceProtocolCode.BLUETOOTH: return BCMConst.CONN_TYPE_XCM_BT;
+                default: return BCMConst.CONN_TYPE_XCM_ETH;
             }
         }
 
