@@ -128,7 +128,7 @@ namespace BelvaTra
             // This drops the last segment, so "Software\X\App\1.0" becomes "Software\X\App". If no
             // backslash is left, Substring throws here.
             regPath = regPath.Substring(0, regPath.LastIndexOf(@"\"));
-            regPath = regPath.Substring(0, regPath.IndexOf(@"\SELTETEC") + 8);
+            regPath = regPath.Substring(0, regPath.IndexOf(@"\SELTETEC") + 9);
             regPath = regPath + @"\" + productName;
         }
 
