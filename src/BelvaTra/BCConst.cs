@@ -74,7 +74,6 @@ namespace BelvaTra
     /// </summary>
     class DeviceProtocolCode
     {
-        public const int WIFI = 1;
         public const int ETHERNET = 2;
         public const int BLUETOOTH = 4;
         public const int USB = 16;

@@ -6,7 +6,7 @@ namespace BelvaTra
 {
     /// <summary>
     /// The registered printers, one DeviceManager each, in registration order. A timer polls the
-    /// status of every running service each Settings.UpdateCycle seconds.
+    /// status of every connected printer each Settings.UpdateCycle seconds.
     /// </summary>
     public class DeviceListManager
     {
@@ -49,7 +49,7 @@ namespace BelvaTra
             {
                 if (serialNumber == "") continue;
                 DeviceInfo devInfo = Settings.GetDeviceInfo(serialNumber);
-                if (devInfo != null && this[serialNumber] == null)
+                if (devInfo != null)
                 {
                     lock (devices) { devices.Add(new DeviceManager(devInfo)); }
                 }
@@ -61,6 +61,7 @@ namespace BelvaTra
         {
             Settings.SaveDeviceInfo(devInfo);
             DeviceManager old = this[devInfo.SerialNumber];
+            if (old != null) old.stopService();
             lock (devices)
             {
                 if (old != null) devices.Remove(old);
@@ -128,7 +129,7 @@ namespace BelvaTra
             foreach (DeviceManager dm in snapshot())
             {
                 bool testDevice = service.TestMode && dm.Info.TestDevice;
-                if (dm.ServerConnected && (dm.PrinterConnected || testDevice))
+                if (dm.PrinterConnected || testDevice)
                 {
                     try
                     {
