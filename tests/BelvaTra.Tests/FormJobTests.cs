@@ -18,8 +18,10 @@ namespace BelvaTra.Tests
             this.peers = peers;
         }
 
-        private static FormMain Open()
+        /// <summary>Starts the window as a launch does, with no printer in memory yet.</summary>
+        private FormMain Open()
         {
+            peers.Restart();
             FormMain form = new FormMain();
             form.Show();
             Application.DoEvents();
@@ -78,7 +80,26 @@ namespace BelvaTra.Tests
             Assert.True(panel.CheckUpdateCycle());
             Service.Settings.load();
             Assert.Equal(45, Service.Settings.UpdateCycle);
-            Service.Settings.SaveUpdateCycle(30);
+
+            // A launch builds the panels before it reads the settings; the gear shows what is stored.
+            Service.Settings.ServerAddress = "";
+            Service.Settings.UpdateCycle = 30;
+            FormMain form = Open();
+            try
+            {
+                Call(form, "picBox_Cfg_Click", null, EventArgs.Empty);
+                UC_ConfigurationPanel shown = Field<UC_ConfigurationPanel>(form, "pn_Cfg");
+                Assert.Equal("127.0.0.1", Field<TextBox>(shown, "tb_address").Text);
+                Assert.Equal("45", Field<TextBox>(shown, "tb_cycle").Text);
+                Call(form, "BackScreen");
+                Service.Settings.load();
+                Assert.Equal(45, Service.Settings.UpdateCycle);
+            }
+            finally
+            {
+                Close(form);
+                Service.Settings.SaveUpdateCycle(30);
+            }
         }
 
         [Fact]
@@ -104,7 +125,6 @@ namespace BelvaTra.Tests
         public void Job05_CardIconStartsAndStopsTheService()
         {
             peers.LoggedIn();
-            Service.DeviceList.StopServiceAll();
             FormMain form = Open();
             try
             {
@@ -146,7 +166,6 @@ namespace BelvaTra.Tests
         public void Job14_RegisteredPrintersReconnectAtLaunch()
         {
             peers.LoggedIn();
-            peers.Restart();
             int from = peers.Server.Count;
             FormMain form = Open();
             try

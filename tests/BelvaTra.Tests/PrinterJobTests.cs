@@ -29,7 +29,12 @@ namespace BelvaTra.Tests
 
             Assert.Equal(Peers.Model, Service.DeviceList[Peers.Serial].Info.ModelName);
             string stored = Service.Settings.GetSerialNumberList().Single(s => s.ToLower() == Peers.Serial.ToLower());
-            Assert.Equal(Peers.Model, Service.Settings.GetDeviceInfo(stored).ModelName);
+            DeviceInfo record = Service.Settings.GetDeviceInfo(stored);
+            Assert.Equal(Peers.Model, record.ModelName);
+            // The PC's own addresses, and the network port's connection type.
+            Assert.Equal(CalnoTia.NetHelper.GetMacAddressFast(), record.MacAddress);
+            Assert.Equal(string.Join(".", CalnoTia.Util.getLocalIpAddress()), record.IpAddress);
+            Assert.Equal(BCMConst.CONN_TYPE_XCM_ETH, record.ConnectionType);
         }
 
         [Fact]

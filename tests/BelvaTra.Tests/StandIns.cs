@@ -55,7 +55,7 @@ namespace BelvaTra.Tests
             {
                 lock (lines)
                 {
-                    string found = lines.Skip(from).FirstOrDefault(l => l.Contains(text));
+                    string found = lines.Skip(from).FirstOrDefault(l => l.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
                     if (found != null) return found;
                 }
                 // Cards update through Control.Invoke, so the test thread keeps pumping messages.
