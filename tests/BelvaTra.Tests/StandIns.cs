@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -29,8 +31,13 @@ namespace BelvaTra.Tests
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
             };
             process = Process.Start(info);
-            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-            process.BeginOutputReadLine();
+            // Read on a thread of its own: an asynchronous read would hold one of the few pool
+            // threads that Mono starts with, which TcpHelper's one-second connect wait needs.
+            new Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null) lock (lines) lines.Add(line);
+            }) { IsBackground = true }.Start();
             WaitFor("listening");
         }
 
@@ -156,6 +163,7 @@ namespace BelvaTra.Tests
             else
             {
                 Helpers.Service.DeviceList.StopService(Serial);
+                RelayReleased();
             }
             int from = Server.Count;
             Assert.True(Helpers.Service.DeviceList.RunService(Serial));
@@ -170,6 +178,21 @@ namespace BelvaTra.Tests
         {
             Helpers.Service.DeviceList.StopServiceAll();
             Helpers.Field<List<DeviceManager>>(Helpers.Service.DeviceList, "devices").Clear();
+            RelayReleased();
+        }
+
+        /// <summary>
+        /// A stopped relay's listener thread lets go of port 9100 a moment later; a relay started
+        /// before that cannot bind, and the test host hides the thread's exception.
+        /// </summary>
+        private static void RelayReleased()
+        {
+            Helpers.WaitUntil(() =>
+            {
+                TcpListener probe = new TcpListener(IPAddress.Any, 9100);
+                try { probe.Start(); probe.Stop(); return true; }
+                catch (SocketException) { return false; }
+            });
         }
 
         public void Dispose()
