@@ -274,14 +274,14 @@ namespace BelvaTra
                 size[5] = (byte)(bufLength % 256);
                 packList.AddRange(size);
 
-                packList.AddRange(buf);
+                packList.AddRange(new ArraySegment<Byte>(buf, 0, bufLength));
 
                 byte[] tail = { (byte)'B', (byte)'X', (byte)'L', 0x00, 0x00, 0x08, (byte)'q', 0x0A };
                 packList.AddRange(tail);
             }
             else
             {
-                packList.AddRange(buf);
+                packList.AddRange(new ArraySegment<Byte>(buf, 0, bufLength));
             }
 
             // The whole framed list is sent, so its length is the buffer plus 22 bytes of framing

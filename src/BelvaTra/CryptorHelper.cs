@@ -97,7 +97,7 @@ namespace BelvaTra
         {
             int ecSize = Marshal.SizeOf(encData[0]) * encData.Length;
             IntPtr _normalData = Marshal.AllocHGlobal(ecSize + 1);
-            CYROVIACryptorWrapper.EncryptData(encData, encData.Length, _normalData);
+            CYROVIACryptorWrapper.DecryptData(encData, encData.Length, _normalData);
 
             normalData = new byte[encData.Length];
             Marshal.Copy(_normalData, normalData, 0, encData.Length);

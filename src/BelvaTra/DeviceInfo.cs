@@ -1181,7 +1181,7 @@ namespace BelvaTra
                                 idx = 0;
                             }
                         }
-                        else if (cfgData[idx++] == 0x1c)
+                        else if (cfgData[idx - 1] == 0x1c)
                         {
                             if (cfgData[idx++] == 0x4a)
                             {
@@ -1281,11 +1281,11 @@ namespace BelvaTra
                 }
                 else if (s.Contains("^MT"))
                 {
-                    if (s.Contains("T"))
+                    if (s.Contains("^MTT"))
                     {
                         jsonHelper.addKeyValue("print_type", "transfer");
                     }
-                    else if (s.Contains("D"))
+                    else if (s.Contains("^MTD"))
                     {
                         jsonHelper.addKeyValue("print_type", "direct");
                     }
@@ -1416,11 +1416,11 @@ namespace BelvaTra
         {
             JsonHelper jsonHelper = new JsonHelper();
             jsonHelper.addKeyValue("bes_inquiry_id", inquiryId);
-            // Input shorter than 21 bytes is reported as network type none. The fields read below
+            // Input shorter than 26 bytes is reported as network type none. The fields read below
             // are MAC at 0–5, IP at 6–9, subnet at 10–13, gateway at 14–17, port at 18–19, a dummy
             // byte at 20, version at 21–22, DHCP at 23 and inactivity time at 24–25, so a full
             // parse reads 26 bytes.
-            if (lan_setting.Length < 21)
+            if (lan_setting.Length < 26)
             {
                 jsonHelper.addKeyValue("network_type", "none");
                 return jsonHelper.makeJsonString();

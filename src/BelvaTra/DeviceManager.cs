@@ -1012,7 +1012,7 @@ namespace BelvaTra
                 return JsonHelper.MakeEmptyJson(inquiryId);
             }
 
-            if ( server.isTransferringFile )
+            if ( server != null && server.isTransferringFile )
             {
                 return JsonHelper.MakeEmptyJson(inquiryId);
             }

@@ -245,9 +245,9 @@ namespace BelvaTra
                 int mouse_X = firstPoint.X - e.Location.X;
                 int mouse_Y = firstPoint.Y - e.Location.Y;
                 this.Location = new Point(Location.X - mouse_X, Location.Y - mouse_Y);
-                // Once mouse_X or mouse_Y exceeds 4, the gesture counts as a drag, and the click
-                // handlers ignore the click that ends it.
-                if (mouse_X > 4 || mouse_Y > 4) mouseIsMove = true;
+                // Once mouse_X or mouse_Y exceeds 4 in either direction, the gesture counts as a drag,
+                // and the click handlers ignore the click that ends it.
+                if (Math.Abs(mouse_X) > 4 || Math.Abs(mouse_Y) > 4) mouseIsMove = true;
             }
         }
 

@@ -127,7 +127,7 @@ namespace BelvaTra {
             iSize += receiveData.Dequeue();
             iSize += receiveData.Dequeue() * 0x100;
             iSize += receiveData.Dequeue() * 0x10000;
-            iSize += receiveData.Dequeue() * 0x1000000;
+            iSize += receiveData.Dequeue() * 0x1000000L;
 
             return iSize;
         }
@@ -137,7 +137,7 @@ namespace BelvaTra {
             inquiryId += receiveData.Dequeue();
             inquiryId += receiveData.Dequeue() * 0x100;
             inquiryId += receiveData.Dequeue() * 0x10000;
-            inquiryId += receiveData.Dequeue() * 0x1000000;
+            inquiryId += receiveData.Dequeue() * 0x1000000L;
             payloadSize -= 4;
 
             return inquiryId;
@@ -147,7 +147,7 @@ namespace BelvaTra {
             receiveData.Clear();
         }
 
-        private int streamSize() {
+        public int streamSize() {
             return receiveData.Count;
         }
 

@@ -74,9 +74,12 @@ namespace BelvaTra
             if (owner.isAgentHandling)
             {
                 Console.WriteLine("\tInput receiveQueue by agent handling");
-                foreach (byte be in buffer)
+                lock (owner.receiveQueue)
                 {
-                    owner.receiveQueue.Enqueue(be);
+                    foreach (byte be in buffer)
+                    {
+                        owner.receiveQueue.Enqueue(be);
+                    }
                 }
             }
             else if (owner.dataReceived != null)
@@ -87,9 +90,12 @@ namespace BelvaTra
             else
             {
                 Console.WriteLine("\tInput receiveQueue not register data received event");
-                foreach (byte be in buffer)
+                lock (owner.receiveQueue)
                 {
-                    owner.receiveQueue.Enqueue(be);
+                    foreach (byte be in buffer)
+                    {
+                        owner.receiveQueue.Enqueue(be);
+                    }
                 }
             }
         }
@@ -135,16 +141,22 @@ namespace BelvaTra
 
             if (0 != result)
             {
+                owner = this;
                 fnDataReceiveEvent = new CYROVIAPortLib.fnSetDataReceiver(PrinterConnector.DataReceiveEvent);
                 port.SetDataReceiver(portId, deviceId, fnDataReceiveEvent);
                 fnPowerStatusReceiveEvent = new CYROVIAPortLib.fnReceivePowerStatusCb(PrinterConnector.PowerStatusReceiveEvent);
                 port.SetPowerStatusReceiver(portId, deviceId, fnPowerStatusReceiveEvent);
-                owner = this;
                 connected = true;
                 if (!m_noServer && printerConnected != null)
                 {
                     printerConnected(this, null);
                 }
+            }
+            else
+            {
+                // The port that did not open is let go; a later disconnect finds no port 0.
+                port.RemovePort(portId, deviceId);
+                portId = 0;
             }
 
             return !(0 == result);
@@ -210,8 +222,12 @@ namespace BelvaTra
                     break;
                 }
             }
-            byte[] result = owner.receiveQueue.ToArray();
-            owner.receiveQueue.Clear();
+            byte[] result;
+            lock (owner.receiveQueue)
+            {
+                result = owner.receiveQueue.ToArray();
+                owner.receiveQueue.Clear();
+            }
             isAgentHandling = false;
             Console.WriteLine("-writeAndRead : " + writeBuf.Length);
             return result;
@@ -430,8 +446,9 @@ namespace BelvaTra
                                     ((pFileBuffer[8] < 0 ? pFileBuffer[8] + 0x100 : pFileBuffer[8]));
                     if (kernel_length < 0 || kernel_length > length - headerLength)
                     {
-                        // Zeroing the length keeps the transfer step from sending this section.
-                        // The RootFS and default element checks below do the same.
+                        // An invalid length ends the parse, and the catch below refuses the whole
+                        // update before anything is sent. The RootFS and default element checks
+                        // below do the same.
                         kernel_length = 0;
                         throw new InvalidDataException("Invalid kernel section length");
                     }
@@ -448,7 +465,7 @@ namespace BelvaTra
                         throw new InvalidDataException("Invalid RootFS section length");
                     }
                     rootFSBuffer = new byte[rootFS_length + headerLength];
-                    Buffer.BlockCopy(pFileBuffer, (5 + kernel_length + headerLength), rootFSBuffer, 0, rootFS_length + headerLength);
+                    Buffer.BlockCopy(pFileBuffer, (kernel_length + headerLength), rootFSBuffer, 0, rootFS_length + headerLength);
 
                     default_length = ((pFileBuffer[5 + kernel_length + headerLength + rootFS_length + headerLength] < 0 ? pFileBuffer[5 + kernel_length + headerLength + rootFS_length + headerLength] + 0x100 : pFileBuffer[5 + kernel_length + headerLength + rootFS_length + headerLength]) * 0x01000000) +
                                      ((pFileBuffer[6 + kernel_length + headerLength + rootFS_length + headerLength] < 0 ? pFileBuffer[6 + kernel_length + headerLength + rootFS_length + headerLength] + 0x100 : pFileBuffer[6 + kernel_length + headerLength + rootFS_length + headerLength]) * 0x00010000) +
@@ -460,11 +477,12 @@ namespace BelvaTra
                         throw new InvalidDataException("Invalid Default Element section length");
                     }
                     defaultBuffer = new byte[default_length + headerLength];
-                    Buffer.BlockCopy(pFileBuffer, (5 + kernel_length + headerLength + rootFS_length + headerLength), defaultBuffer, 0, default_length + 10);
+                    Buffer.BlockCopy(pFileBuffer, (kernel_length + headerLength + rootFS_length + headerLength), defaultBuffer, 0, default_length + headerLength);
                 }
                 catch (Exception ee)
                 {
                     Console.WriteLine("Failed firmwareDownload:" + ee);
+                    return false;
                 }
             }
 
@@ -551,7 +569,9 @@ namespace BelvaTra
                     long lastTime = Environment.TickCount;
                     while (Environment.TickCount - lastTime < 60000)
                     {
-                        result = readXPMInfo(PRINTER_XPM_INFO.GET_PRINTER_INFO, -1, 3000);
+                        // Read directly, since readXPMInfo answers empty JSON while
+                        // isUpdateFirmware is set.
+                        result = ReadDeviceInfoString(0, portId, deviceId, getXPMCommand((int)PRINTER_XPM_INFO.GET_PRINTER_INFO, -1), 3000, new byte[] { 0x7b }, new byte[] { 0x7d });
                         if (result.Contains(","))
                         {
                             Console.WriteLine(DateTime.Now.ToString() + ": Application Update completed");
@@ -894,7 +914,7 @@ namespace BelvaTra
             // reply are not taken as part of this one. isAgentHandling is set first so the reply
             // lands in the queue instead of going to dataReceived.
             port.Clear(portId, deviceId);
-            receiveQueue.Clear();
+            lock (receiveQueue) receiveQueue.Clear();
             port.packWrite(packetType, writeBuf, writeBuf.Length, portId);
             Queue<byte> qBuf = new Queue<byte>();
             bool startJudge = false;
@@ -912,7 +932,7 @@ namespace BelvaTra
             {
                 if (receiveQueue.Count > 0)
                 {
-                    readOnece[0] = receiveQueue.Dequeue();
+                    lock (receiveQueue) readOnece[0] = receiveQueue.Dequeue();
                     // Start bytes are matched one per received byte, in order, and kept in the
                     // result. With "{" as the start, the returned bytes begin with the brace
                     // itself.
@@ -963,8 +983,9 @@ namespace BelvaTra
                             // without waiting for more, and the loop ends.
                             if (qBuf.Count < minRead)
                                 continue;
-                            foreach (var rq in receiveQueue.ToArray())
-                                qBuf.Enqueue(rq);
+                            lock (receiveQueue)
+                                foreach (var rq in receiveQueue.ToArray())
+                                    qBuf.Enqueue(rq);
                             break;
                         }
                     }
@@ -985,7 +1006,7 @@ namespace BelvaTra
             // Clearing again afterwards keeps bytes that arrive late for this reply out of the
             // next request.
             port.Clear(portId, deviceId);
-            receiveQueue.Clear();
+            lock (receiveQueue) receiveQueue.Clear();
             isAgentHandling = false;
             Console.WriteLine("Read Queue : {0:d}", qBuf.Count);
             return qBuf.ToArray();

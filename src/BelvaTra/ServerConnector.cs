@@ -298,6 +298,9 @@ namespace BelvaTra
                         {
                             this.recvTempQ.AddRange(recvData);
                         }
+                        // Only the unfinished packet, its 8 header bytes and the part of its
+                        // payload that came, waits for the rest; packets handled before it go.
+                        this.recvTempQ.RemoveRange(0, this.recvTempQ.Count - packet.streamSize() - 8);
                         return true;
                     }
 
@@ -314,6 +317,7 @@ namespace BelvaTra
                     }
                     else
                     {
+                        this.recvTempQ.Clear();
                         return this.checkIntegrity(packet);
                     }
                 }

@@ -35,6 +35,7 @@ namespace BelvaTra
             // "".
             this.ServerPort = SettingManager.ReadRegInt(regKey, BCMConst.SERVER_PORT, 10090);
             this.UpdateCycle = SettingManager.ReadRegInt(regKey, BCMConst.UPDATE_CYCLE, 30);
+            regKey.Close();
         }
 
         public void SaveUpdateCycle(int value)
@@ -118,11 +119,19 @@ namespace BelvaTra
             regKey.SetValue(BCMConst.POWER_ON_SCHEDULE_R_KEY, devInfo.scheduleRecordKey);
             regKey.SetValue(BCMConst.POWER_ON_SCHEDULE_ID, devInfo.scheduleNumberKey);
 
-            // Only true is written. An absent value reads back as false in GetDeviceInfo.
+            // Only true is written, and false removes the value. An absent value reads back as
+            // false in GetDeviceInfo.
             if (devInfo.TestDevice)
             {
                 regKey.SetValue(BCMConst.TEST_DEVICE, devInfo.TestDevice);
             }
+            else
+            {
+                regKey.DeleteValue(BCMConst.TEST_DEVICE, false);
+            }
+
+            regKey.Flush();
+            regKey.Close();
         }
 
         public void RemoveDevice(string serialNumber)
@@ -198,6 +207,7 @@ namespace BelvaTra
             }
             // SetValue stored the bool as "True", which bool.Parse accepts regardless of case.
             devInfo.TestDevice = bool.Parse(testDevice);
+            regKey.Close();
 
             return devInfo;
         }

@@ -3,6 +3,7 @@ namespace BelvaTra
     using System;
     using System.Collections.Generic;
     using System.Drawing;
+    using System.Linq;
     using System.Windows.Forms;
     using CalnoTia;
 
@@ -127,8 +128,8 @@ namespace BelvaTra
         public void updateDeviceList()
         {
             #region remove disconnected devices
-            // Remove disconneted device view
-            foreach (Control deviceView in flowLayoutPanel1.Controls)
+            // Remove disconneted device view. A copy is walked, since removing changes the list.
+            foreach (Control deviceView in flowLayoutPanel1.Controls.Cast<Control>().ToList())
             {
                 // Exceptions are swallowed per control, so one failure does not stop the rest of
                 // the sweep.
@@ -150,6 +151,7 @@ namespace BelvaTra
                     if (false == found && deviceView.Name != "pn_noprinter" && deviceView.Name != "pn_serverView")
                     {
                         flowLayoutPanel1.Controls.Remove(deviceView);
+                        deviceView.Dispose();
                     }
                 }
                 // Enumration에서 잦은 runtime exception - 애러 처리...
@@ -335,6 +337,7 @@ namespace BelvaTra
                     {
                         flowLayoutPanel1.Controls.Remove(removeControl);
                         flowLayoutPanel1.Refresh();
+                        if (removeControl != null) removeControl.Dispose();
                     });
                 }
                 flowLayoutPanel1.Invoke(action2);

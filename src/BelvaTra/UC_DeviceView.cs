@@ -237,7 +237,7 @@ namespace BelvaTra
                 }
                 else if (device.PortType == PORT_BLUETOOTH)
                 {
-                    this.pn_Printer.BackgroundImage = global::BelvaTra.Properties.Resources.serial_off;
+                    this.pn_Printer.BackgroundImage = global::BelvaTra.Properties.Resources.bt_off;
                     this.lb_portName.Text = device.PortName;
                 }
                 else if (device.PortType == PORT_PARALLEL)

@@ -27,9 +27,10 @@ namespace BelvaTra
 
         public void setMessageBox(String message)
         {
-            // "\\n" is the two characters backslash and n, not a newline, so the literal text
-            // "Line1\nLine2" shows as "Line1Line2". The label wraps long text itself.
-            lb_message.Text = message.Replace("\\n","");
+            // "\\n" is the two characters backslash and n, not a newline; it is turned into a line
+            // break, so the literal text "Line1\nLine2" shows on two lines. The label wraps long
+            // text itself.
+            lb_message.Text = message.Replace("\\n","\n");
         }
 
         #region Event

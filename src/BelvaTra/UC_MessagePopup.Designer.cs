@@ -10,6 +10,10 @@ namespace BelvaTra
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                lblMessage.Font.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -90,6 +90,12 @@ namespace BelvaTra
         /// </summary>
         public void ClosePopup()
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new Action(ClosePopup));
+                return;
+            }
+
             timerClose.Stop();
 
             this.Visible = false;
@@ -97,12 +103,6 @@ namespace BelvaTra
             // 부모에서 분리하고 소멸
             if (this.Parent != null)
                 this.Parent.Controls.Remove(this);
-
-            if (this.InvokeRequired)
-            {
-                this.BeginInvoke(new Action(ClosePopup));
-                return;
-            }
 
             if (!this.IsDisposed)
                 this.Dispose();
@@ -152,9 +152,10 @@ namespace BelvaTra
             );
 
             // Example: a measured 150×20 becomes 178×48 with padding, then is raised to the 220×80
-            // minimums.
+            // minimums. The height is measured on the whole message, so every line fits.
             int labelW = Math.Min(textSize.Width, lblMessage.MaximumSize.Width);
-            int labelH = textSize.Height;
+            int labelH = TextRenderer.MeasureText(message, lblMessage.Font, measureSize,
+                TextFormatFlags.WordBreak | TextFormatFlags.TextBoxControl).Height;
 
             // 🔹 팝업 폭 = 텍스트폭 + 패딩 (이제 진짜 글자 길이 반영됨)
             int popupW = Math.Max(_minWidth, labelW + _padding * 2);

@@ -13,6 +13,8 @@ namespace BelvaTra
     class UdpEmulator
     {
         private UDPSocket udp;
+        // One generator for all devices: new ones made in the same tick would share a seed.
+        private static readonly Random random = new Random();
 
         private DeviceInfo slcsTestDevice;
         private DeviceInfo posTestDevice;
@@ -27,7 +29,7 @@ namespace BelvaTra
         /// </summary>
         private String MakeRandomString()
         {
-            Random rm = new Random();
+            Random rm = random;
             // The upper bound is exclusive, so the value is always five digits, from 10000 to
             // 99999.
             int randomInt = rm.Next(10000, 100000);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using BelvaTra;
 using Xunit;
@@ -52,9 +53,16 @@ namespace BelvaTra.Tests
                 Assert.True(list.Visible);
                 Assert.Equal("127.0.0.1:10091", Field<Label>(list, "lb_serverAddress").Text);
                 Assert.True(Field<Panel>(list, "pn_noprinter").Visible);
+
+                // Dragging to the right counts as a drag, so the click that ends it is ignored.
+                Call(form, "Form_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+                Call(form, "Form_MouseMove", null, new MouseEventArgs(MouseButtons.Left, 1, 20, 10, 0));
+                Call(form, "Form_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 20, 10, 0));
+                Assert.True(FormMain.mouseIsMove);
             }
             finally
             {
+                FormMain.mouseIsMove = false;
                 Close(form);
             }
         }
@@ -138,6 +146,20 @@ namespace BelvaTra.Tests
 
                 Call(card, "pn_server_MouseClick", null, left);
                 WaitUntil(() => !dm.ServerConnected && !dm.PrinterConnected);
+
+                // A refusal's popup fits every line, and a close from another thread is handed to
+                // the window's thread.
+                UC_MessagePopup popup = new UC_MessagePopup();
+                popup.ShowOn(card, "1\n2\n3\n4\n5\n6\n7\n8", 0);
+                Assert.True(popup.Height >= 8 * Field<Label>(popup, "lblMessage").Font.Height);
+                Exception error = null;
+                Control.CheckForIllegalCrossThreadCalls = true;
+                Thread closer = new Thread(() => { try { popup.ClosePopup(); } catch (Exception e) { error = e; } });
+                closer.Start();
+                closer.Join();
+                Control.CheckForIllegalCrossThreadCalls = false;
+                Assert.Null(error);
+                WaitUntil(() => popup.IsDisposed);
             }
             finally
             {

@@ -29,6 +29,10 @@ namespace BelvaTra.Tests
             Assert.Equal(1, parser.parse());
             Assert.Equal(3, parser.MsgId);
 
+            parser.init(PacketHelper.make(3000, new byte[] { 1, 0, 0, 0x80 }));
+            parser.parse();
+            Assert.Equal(0x80000001L, parser.InquiryId);
+
             parser.init(packet.Take(10).ToArray());
             Assert.Equal(2, parser.parse());
             parser.init(new byte[] { 0x28, 0x37, 1, 0, 0, 0, 0, 0 });
@@ -52,14 +56,15 @@ namespace BelvaTra.Tests
             connector.loginState = LOGIN_STATE.SESSION_READY;
             Assert.False((bool)Call(connector, "checkIntegrity", packet));
 
-            // Once logged in, an unknown message is passed over, a partial one waits for the
-            // rest, and a bad header ends the session.
+            // Once logged in, an unknown message is passed over, a partial one after it waits for
+            // the rest on its own, and a bad header ends the session.
             DeviceInfo info = new DeviceInfo();
             connector.setDeviceInfo(ref info);
             connector.loginState = LOGIN_STATE.COMPLETED;
             Assert.True((bool)Call(connector, "processPacket", PacketHelper.make(2999, new byte[4])));
-            Assert.True((bool)Call(connector, "processPacket", PacketHelper.make(2999, new byte[8]).Take(10).ToArray()));
+            Assert.True((bool)Call(connector, "processPacket", PacketHelper.make(2999, new byte[4]).Concat(PacketHelper.make(2999, new byte[8]).Take(10)).ToArray()));
             Assert.Equal(8L, Field<long>(connector, "requireSize"));
+            Assert.Equal(10, Field<List<byte>>(connector, "recvTempQ").Count);
             Field<List<byte>>(connector, "recvTempQ").Clear();
             Assert.False((bool)Call(connector, "processPacket", new byte[] { 0x28, 0x00, 1, 0, 0, 0, 0, 0 }));
         }
@@ -83,14 +88,15 @@ namespace BelvaTra.Tests
         [Fact]
         public void ConfigurationIsReadFromBinaryAndTextCommands()
         {
-            byte[] data = new byte[] { 0x1B, 0x19, 0x19, 24, 1, 0x1B, 0x19, 0x19, 22, 7 }
-                .Concat(Encoding.ASCII.GetBytes("^SC9600,8,E,1,X\r")).ToArray();
+            byte[] data = new byte[] { 0x1B, 0x19, 0x19, 24, 1, 0x1B, 0x41, 0x1B, 0x19, 0x19, 22, 7 }
+                .Concat(Encoding.ASCII.GetBytes("^SC9600,8,E,1,X\r^MTD\r")).ToArray();
             JObject json = JObject.Parse(new DeviceInfo().makeJsonConfiguration(data));
             Assert.Equal("ble", (string)json["bt_mode"]);
             Assert.Equal("7", (string)json["power_save_time"]);
             Assert.Equal("9600", (string)json["ser_baudrate"]);
             Assert.Equal("even", (string)json["ser_parity"]);
             Assert.Equal("xon/xoff", (string)json["ser_flowcontrol"]);
+            Assert.Equal("direct", (string)json["print_type"]);
         }
 
         [Fact]
@@ -136,7 +142,7 @@ namespace BelvaTra.Tests
             Assert.NotEqual(0, port.OpenPort(portId, 0, 0, false, true, true));
             using (TcpClient peer = listener.AcceptTcpClient())
             {
-                port.packWrite(1, new byte[] { 0xAA, 0xBB }, 2, portId);
+                port.packWrite(1, new byte[] { 0xAA, 0xBB, 0xCC }, 2, portId);
                 byte[] expected = Encoding.ASCII.GetBytes("BXL\0\0\bp\nBXL\n").Concat(new byte[] { 0, 2, 0xAA, 0xBB })
                     .Concat(Encoding.ASCII.GetBytes("BXL\0\0\bq\n")).ToArray();
                 byte[] received = new byte[64];
@@ -156,12 +162,16 @@ namespace BelvaTra.Tests
             SettingManager settings = Service.Settings;
             DeviceInfo info = new DeviceInfo { PortType = DeviceProtocolCode.USB, PortName = "USB001", AuthKey = "K1" };
             info.SetInformation("{\"model_name\":\"RT-1\",\"serial_number\":\"RULEROUND1\",\"fw_version\":\"V9\",\"emulation\":\"30\"}");
+            info.TestDevice = true;
+            settings.SaveDeviceInfo(info);
+            info.TestDevice = false;
             settings.SaveDeviceInfo(info);
             DeviceInfo back = settings.GetDeviceInfo(settings.GetSerialNumberList().Single(s => s.ToUpper() == "RULEROUND1"));
             Assert.Equal("RT-1", back.ModelName);
             Assert.Equal("USB001", back.PortName);
             Assert.Equal(DeviceProtocolCode.USB, back.PortType);
             Assert.Equal("K1", back.AuthKey);
+            Assert.False(back.TestDevice);
             settings.RemoveDevice("RULEROUND1");
             Assert.Null(settings.GetDeviceInfo("RULEROUND1"));
 

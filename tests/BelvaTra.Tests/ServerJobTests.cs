@@ -53,8 +53,12 @@ namespace BelvaTra.Tests
             Assert.Contains("\"firmware\":\"invalid crc\"", reply);
             Assert.Contains("\"bes_inquiry_id\":", reply);
 
+            // A label printer's file holds kernel, RootFS and default element; the kernel alone is
+            // refused, here with empty RootFS and default element sections, which are not sent.
+            Assert.Contains("\"fail\"", peers.Server.Ask("4006 " + File(kernel), "SLCS_RECEIVE_FIRMWARE"));
+            byte[] empty = { 0x1B, 0x23, 0x6D, 0x00, 0x00, 0, 0, 0, 0, 0, 0, 0x00, 0x00, 0x20, 0x00 };
             int from = peers.Printer.Count;
-            Assert.Contains("\"completed\"", peers.Server.Ask("4006 " + File(kernel), "SLCS_RECEIVE_FIRMWARE"));
+            Assert.Contains("\"completed\"", peers.Server.Ask("4006 " + File(kernel.Concat(empty).Concat(empty).ToArray()), "SLCS_RECEIVE_FIRMWARE"));
             peers.Printer.WaitFor("received 19 bytes: 1B 23 6D 00", from);
         }
 
@@ -98,6 +102,15 @@ namespace BelvaTra.Tests
             {
                 Assert.Contains("\"printer_status\":\"cover open\"", peers.Server.WaitFor("SLCS_RESPONSE_PSBL", from));
                 Assert.Equal(PrinterStatus.ERROR, dm.PrinterStatus);
+
+                // A service started while no server address was set is still polled.
+                Service.DeviceList.StopService(Peers.Serial);
+                Service.Settings.ServerAddress = "";
+                Assert.True(Service.DeviceList.RunService(Peers.Serial));
+                Service.Settings.ServerAddress = "127.0.0.1";
+                peers.Printer.Ask("status normal", "status is now");
+                dm.UpdatePrinterStatus(-1);
+                Assert.Equal(PrinterStatus.NOMAL, dm.PrinterStatus);
             }
             finally
             {
