@@ -11,7 +11,7 @@ namespace CalnoTia
         // network IP address search
         public static string[] GetLocalIPAddress()
         {
-            // Sized to every address, IPv6 included, so slots after the IPv4 ones stay null.
+            // Sized to every address, IPv6 included, then cut to the IPv4 ones found.
             var host = Dns.GetHostEntry(Dns.GetHostName());
 
             string[] info = new string[host.AddressList.Length];
@@ -28,6 +28,7 @@ namespace CalnoTia
             // An empty array is never returned; having no IPv4 address throws instead.
             if (count > 0)
             {
+                Array.Resize(ref info, count);
                 return info; 
             }
 

@@ -73,9 +73,12 @@ namespace CalnoTia
                 if (listener.Pending()) {
                     TcpClient client = listener.AcceptTcpClient();
                     // Subscribers run on this listener thread, so a slow handler delays the next
-                    // accept.
-                    if (cm != null)
-                        this.cm(this, new SessionEventArgs(client));
+                    // accept. With none, the client is closed.
+                    EventHandler<SessionEventArgs> handler = cm;
+                    if (handler != null)
+                        handler(this, new SessionEventArgs(client));
+                    else
+                        client.Close();
                 }
                 Sleep(5);
             }

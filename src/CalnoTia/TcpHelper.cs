@@ -160,7 +160,7 @@ namespace CalnoTia {
         public int send(byte[] buffer) {
             int retval = 0;
             try {
-                socket.Send(buffer);
+                retval = socket.Send(buffer);
             } catch (System.Net.Sockets.SocketException) {
             } catch (ArgumentException) {
             }

@@ -23,7 +23,8 @@ namespace CalnoTia {
         public static int toInt(String value, int defaultValue) {
             int retValue = defaultValue;
             try {
-                Int32.TryParse(value, out retValue);
+                if (!Int32.TryParse(value, out retValue))
+                    retValue = defaultValue;
             } catch (FormatException) {
                 retValue = defaultValue;
             }
@@ -75,14 +76,16 @@ namespace CalnoTia {
                     Directory.CreateDirectory(dir);
             }
 
-            FileStream fs = File.Open(filename, FileMode.OpenOrCreate);
+            FileStream fs = File.Open(filename, FileMode.Create);
             fs.Write(data, 0, data.Length);
             fs.Flush();
             fs.Close();
         }
 
+        // One generator for every call: new ones made in the same tick would share a seed.
+        private static readonly Random rand = new Random();
+
         public static int random(int max) {
-            Random rand = new Random();
             return rand.Next(max);
         }
 
@@ -104,7 +107,7 @@ namespace CalnoTia {
 
         /// <summary>
         /// A single address is used as is. With several, the first one not starting with 169.254
-        /// (link-local) is used. No addresses give four zero bytes.
+        /// (link-local) is used. No addresses, or only link-local ones, give four zero bytes.
         /// </summary>
         public static byte[] getLocalIpAddress() {
             byte[] ret = new byte[4];
@@ -155,7 +158,7 @@ namespace CalnoTia {
                 }
             }
 
-            return HexStringToByteArray("c0a800ad");
+            return ret;
         }
 
         /// <summary>

@@ -197,6 +197,13 @@ namespace BelvaTra.Tests
             Assert.Throws<ArgumentException>(() => Util.HexStringToByteArray("abc"));
             Assert.Equal(42, Util.toInt("42"));
             Assert.Equal(7, Util.toInt((object)null, 7));
+            Assert.Equal(7, Util.toInt("x", 7));
+
+            // A file written again holds only the new data.
+            string path = System.IO.Path.GetTempFileName();
+            Util.writeDataToFile(path, new byte[] { 1, 2, 3, 4 });
+            Util.writeDataToFile(path, new byte[] { 9 });
+            Assert.Equal(new byte[] { 9 }, System.IO.File.ReadAllBytes(path));
         }
     }
 }
