@@ -13,8 +13,6 @@ namespace BelvaTra
     class UdpEmulator
     {
         private UDPSocket udp;
-        // One generator for all devices: new ones made in the same tick would share a seed.
-        private static readonly Random random = new Random();
 
         private DeviceInfo slcsTestDevice;
         private DeviceInfo posTestDevice;
@@ -29,10 +27,9 @@ namespace BelvaTra
         /// </summary>
         private String MakeRandomString()
         {
-            Random rm = random;
-            // The upper bound is exclusive, so the value is always five digits, from 10000 to
-            // 99999.
-            int randomInt = rm.Next(10000, 100000);
+            // Util.random's bound is exclusive, so the value is always five digits, from 10000 to
+            // 99999, and its one generator gives devices made in the same tick different digits.
+            int randomInt = 10000 + Util.random(90000);
             string retString = string.Format("{0:d}",randomInt);
             while(retString.Length != 9)
                 retString += "0";
