@@ -144,9 +144,9 @@ namespace BelvaTra
         {
             // udp is set only by InitUdp, so it is null when that was never called.
             if (udp != null)
-                udp.destory();
+                udp.destroy();
 
-            deviceList.destory();
+            deviceList.destroy();
         }
         #endregion
 

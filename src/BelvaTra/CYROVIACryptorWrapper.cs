@@ -12,7 +12,7 @@ namespace BelvaTra
     public class CYROVIACryptorWrapper
     {
         [DllImport("kernel32.dll", EntryPoint = "LoadLibrary")]
-        private static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)]string librayName);
+        private static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)]string libraryName);
 
         [DllImport("kernel32.dll", EntryPoint = "GetLastError")]
         private static extern int GetLastError();

@@ -11,7 +11,7 @@ namespace BelvaTra {
         private const String PORT_LIB_NAME = "bxlport.dll";
 
         [DllImport("kernel32.dll")]
-        private static extern int LoadLibrary(string librayName);
+        private static extern int LoadLibrary(string libraryName);
 
         [DllImport("kernel32.dll")]
         private static extern int GetLastError();

@@ -919,7 +919,7 @@ namespace BelvaTra
          * @param inquiryId
          * @return
          */
-        public string makePowerJsonFormRegistry(int inquiryId)
+        public string makePowerJsonFromRegistry(int inquiryId)
         {
             JsonHelper jsonHelper = new JsonHelper();
             jsonHelper.addKeyValue("bes_inquiry_id", inquiryId);

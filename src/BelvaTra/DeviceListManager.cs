@@ -143,7 +143,7 @@ namespace BelvaTra
             }
         }
 
-        public void destory()
+        public void destroy()
         {
             if (updateTimer != null)
             {

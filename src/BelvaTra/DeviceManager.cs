@@ -1187,7 +1187,7 @@ namespace BelvaTra
 
             if (devInfo.TestDevice)
             {
-                return devInfo.makePowerJsonFormRegistry(inquiryId);
+                return devInfo.makePowerJsonFromRegistry(inquiryId);
             }
 
             int timeout = printerReadTimeout;

@@ -38,7 +38,7 @@ namespace BelvaTra
         #endregion UDP
 
         Timer timer_serverConn;
-        Timer t1;
+        Timer timer_startup;
         Timer timer_deviceConnector;
         int deviceConnectorIndex;       
 
@@ -132,10 +132,10 @@ namespace BelvaTra
                 timer_deviceConnector.Stop();
                 timer_deviceConnector.Dispose();
             }
-            if (t1 != null)
+            if (timer_startup != null)
             {
-                t1.Stop();
-                t1.Dispose();
+                timer_startup.Stop();
+                timer_startup.Dispose();
             }
 
             if (service != null)
@@ -582,14 +582,14 @@ namespace BelvaTra
         }
 
         /// <summary>
-        /// t1 uses the default 100 ms interval and stops on its first tick, so it runs once after
-        /// Load.
+        /// timer_startup uses the default 100 ms interval and stops on its first tick, so it runs
+        /// once after Load.
         /// </summary>
         void FormMain_Load(object sender, EventArgs e)
         {
-            t1 = new Timer();
-            t1.Tick += t1_Tick;
-            t1.Start();
+            timer_startup = new Timer();
+            timer_startup.Tick += timer_startup_Tick;
+            timer_startup.Start();
         }
 
         /// <summary>
@@ -615,9 +615,9 @@ namespace BelvaTra
             }
         }
 
-        void t1_Tick(object sender, EventArgs e)
+        void timer_startup_Tick(object sender, EventArgs e)
         {
-            t1.Stop();
+            timer_startup.Stop();
             service.UpdateServerState();
             if (service.ServerState == 1 && service.DeviceCount > 0)
             {

@@ -917,14 +917,14 @@ namespace BelvaTra
             lock (receiveQueue) receiveQueue.Clear();
             port.packWrite(packetType, writeBuf, writeBuf.Length, portId);
             Queue<byte> qBuf = new Queue<byte>();
-            bool startJudge = false;
+            bool startFound = false;
             int curTime = Environment.TickCount;
-            byte[] readOnece = new byte[1];
+            byte[] readOnce = new byte[1];
             int endIndex = 0;
             int startIndex = 0;
             if (startChars == null)
             {
-                startJudge = true;
+                startFound = true;
             }
             // Elapsed time is the difference of two TickCount values. This stays correct when
             // TickCount wraps, as long as the subtraction is unchecked.
@@ -932,30 +932,30 @@ namespace BelvaTra
             {
                 if (receiveQueue.Count > 0)
                 {
-                    lock (receiveQueue) readOnece[0] = receiveQueue.Dequeue();
+                    lock (receiveQueue) readOnce[0] = receiveQueue.Dequeue();
                     // Start bytes are matched one per received byte, in order, and kept in the
                     // result. With "{" as the start, the returned bytes begin with the brace
                     // itself.
-                    if (startChars != null && !startJudge && readOnece[0] == startChars[startIndex])
+                    if (startChars != null && !startFound && readOnce[0] == startChars[startIndex])
                     {
-                        qBuf.Enqueue(readOnece[0]);
+                        qBuf.Enqueue(readOnce[0]);
                         startIndex++;
                         if (startIndex == startChars.Length)
-                            startJudge = true;
+                            startFound = true;
                         continue;
                     }
-                    if (!startJudge)
+                    if (!startFound)
                         qBuf.Clear();
-                    if (startJudge)
+                    if (startFound)
                     {
-                        qBuf.Enqueue(readOnece[0]);
+                        qBuf.Enqueue(readOnce[0]);
                         if (endChars != null)
                         {
                             // endIndex counts how many end bytes have matched in a row and drops
                             // to 0 on any other byte. The end bytes stay in the result. With a
                             // single '}' as the end marker, capture stops at the first closing
                             // brace, so a reply with nested objects ends at its first inner '}'.
-                            if (readOnece[0] == endChars[endIndex])
+                            if (readOnce[0] == endChars[endIndex])
                                 endIndex++;
                             else
                                 endIndex = 0;

@@ -176,12 +176,12 @@ namespace BelvaTra
             {
                 // BluetoothLE인 경우 SessionConnected와 SessionClosed 이벤트가 반복적으로 호출 된다.
                 // 최초 연결 후 2초가 경과한 후 에러가 발생하는 경우가 있다. 최초 발생 연결 시간을 확인하여 4초 이전 Connect이면 연결 시도 방지
-                TimeSpan getDialogTimespan = DateTime.Now - bluetoothDuplicatePrevention;
+                TimeSpan sinceLastConnect = DateTime.Now - bluetoothDuplicatePrevention;
                 bluetoothDuplicatePrevention = DateTime.Now;
-                if (getDialogTimespan.TotalMilliseconds < reConnectCheckLatency && this.rsaPrivateKey != null &&
+                if (sinceLastConnect.TotalMilliseconds < reConnectCheckLatency && this.rsaPrivateKey != null &&
                     devInfo.AuthKey != null && !devInfo.AuthKey.Equals(""))
                 {
-                    Console.WriteLine("BT 재연결 시도 방지, 재연결 간격(초): " + (getDialogTimespan.TotalMilliseconds / 1000.0));
+                    Console.WriteLine("BT 재연결 시도 방지, 재연결 간격(초): " + (sinceLastConnect.TotalMilliseconds / 1000.0));
                     return;
                 }
             }

@@ -8,7 +8,7 @@ namespace BelvaTra
 {
     public partial class UC_MessageBoxPanel : UserControl
     {
-        private Font f = Util.getFont(18);
+        private Font buttonFont = Util.getFont(18);
         private Color okBrColor = System.Drawing.SystemColors.Window;
         private Color cancelBrColor = Color.FromArgb(170, 170, 170);
 
@@ -110,11 +110,11 @@ namespace BelvaTra
                 // for Cancel inside the 167x56 button.
                 if (CultureInfo.CurrentUICulture.EnglishName.Contains("Ko"))
                 {
-                    e.Graphics.DrawString(wstr, f, drawBrush, 55, 14);
+                    e.Graphics.DrawString(wstr, buttonFont, drawBrush, 55, 14);
                 }
                 else
                 {
-                    e.Graphics.DrawString(wstr, f, drawBrush, 60, 14);
+                    e.Graphics.DrawString(wstr, buttonFont, drawBrush, 60, 14);
                 }
             }
         }
@@ -127,11 +127,11 @@ namespace BelvaTra
             {
                 if (CultureInfo.CurrentUICulture.EnglishName.Contains("Ko"))
                 {
-                    e.Graphics.DrawString(wstr, f, drawBrush, 55, 14);
+                    e.Graphics.DrawString(wstr, buttonFont, drawBrush, 55, 14);
                 }
                 else
                 {
-                    e.Graphics.DrawString(wstr, f, drawBrush, 40, 14);
+                    e.Graphics.DrawString(wstr, buttonFont, drawBrush, 40, 14);
                 }
             }
         }

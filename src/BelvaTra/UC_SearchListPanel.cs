@@ -70,7 +70,7 @@ namespace BelvaTra
                 addDevice(emulator.makeUdpLabelTestDevice(), "[TEST] ");
                 addDevice(emulator.makeUdpPosTestDevice(), "[TEST] ");
                 addDevice(emulator.makeUdpBgtTestDevice(), "[TEST] ");
-                emulator.destory();
+                emulator.destroy();
             }
 
             invokeUI(() => lb_searching.Visible = false);

@@ -209,7 +209,7 @@ namespace BelvaTra
         /// The constructor always creates the socket, so the null check only matters if udp is
         /// cleared elsewhere.
         /// </summary>
-        public void destory()
+        public void destroy()
         {
             if (this.udp != null)
             {
@@ -247,11 +247,11 @@ namespace BelvaTra
                 }
                 List<byte> send_byte = new List<byte>();
                 send_byte.AddRange(Util.toByteArray("__[BMM]__[PRT_RSP]"));
-                byte[] respons = makeUdpLabelTestData(this.slcsTestDevice);
+                byte[] response = makeUdpLabelTestData(this.slcsTestDevice);
                 // The payload length goes out as one byte, so a payload of 256 bytes or more wraps
                 // modulo 256.
-                send_byte.Add((byte)respons.Length);
-                send_byte.AddRange(respons);
+                send_byte.Add((byte)response.Length);
+                send_byte.AddRange(response);
                 udp.sendBroadcast(send_byte.ToArray(), 49000);
             }
             else if (recvStr.Equals("__[BMM]__[SVR_SET]"))
@@ -336,9 +336,9 @@ namespace BelvaTra
                 }
                 List<byte> send_byte = new List<byte>();
                 send_byte.AddRange(Util.toByteArray("__[BMM]__[PRT_RSP]"));
-                byte[] respons = makeUdpPosTestData(this.posTestDevice);
-                send_byte.Add((byte)respons.Length);
-                send_byte.AddRange(respons);
+                byte[] response = makeUdpPosTestData(this.posTestDevice);
+                send_byte.Add((byte)response.Length);
+                send_byte.AddRange(response);
                 udp.sendBroadcast(send_byte.ToArray(), 49000);
             }
             else if (recvStr.Equals("__[BMM]__[SVR_SET]"))
@@ -402,9 +402,9 @@ namespace BelvaTra
                 }
                 List<byte> send_byte = new List<byte>();
                 send_byte.AddRange(Util.toByteArray("__[BMM]__[PRT_RSP]"));
-                byte[] respons = makeUdpBgtTestData(this.bgtTestDevice);
-                send_byte.Add((byte)respons.Length);
-                send_byte.AddRange(respons);
+                byte[] response = makeUdpBgtTestData(this.bgtTestDevice);
+                send_byte.Add((byte)response.Length);
+                send_byte.AddRange(response);
                 udp.sendBroadcast(send_byte.ToArray(), 49000);
             }
             else if (recvStr.Equals("__[BMM]__[SVR_SET]"))

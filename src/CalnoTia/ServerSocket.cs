@@ -11,17 +11,17 @@ namespace CalnoTia
     /// </summary>
     public class ServerSocket : BCThread {
 
-        private EventHandler<SessionEventArgs> cm;
+        private EventHandler<SessionEventArgs> acceptedHandlers;
 
         public event EventHandler<SessionEventArgs> SessionAccepted {
             add {
                 lock (this) {
-                    cm += value;
+                    acceptedHandlers += value;
                 }
             }
             remove {
                 lock (this) {
-                    cm -= value;
+                    acceptedHandlers -= value;
                 }
             }
         }
@@ -74,7 +74,7 @@ namespace CalnoTia
                     TcpClient client = listener.AcceptTcpClient();
                     // Subscribers run on this listener thread, so a slow handler delays the next
                     // accept. With none, the client is closed.
-                    EventHandler<SessionEventArgs> handler = cm;
+                    EventHandler<SessionEventArgs> handler = acceptedHandlers;
                     if (handler != null)
                         handler(this, new SessionEventArgs(client));
                     else

@@ -9,30 +9,30 @@ namespace CalnoTia {
     /// because the timeout closes the TcpClient.
     /// </summary>
     public class TcpHelper {
-        private EventHandler<SessionEventArgs> cn;
+        private EventHandler<SessionEventArgs> connectedHandlers;
         public event EventHandler<SessionEventArgs> SessionConnected {
             add {
                 lock (this) {
-                    cn += value;
+                    connectedHandlers += value;
                 }
             }
             remove {
                 lock (this) {
-                    cn -= value;
+                    connectedHandlers -= value;
                 }
             }
         }
 
-        private EventHandler<SessionEventArgs> co;
+        private EventHandler<SessionEventArgs> closedHandlers;
         public event EventHandler<SessionEventArgs> SessionClosed {
             add {
                 lock (this) {
-                    co += value;
+                    closedHandlers += value;
                 }
             }
             remove {
                 lock (this) {
-                    co -= value;
+                    closedHandlers -= value;
                 }
             }
         }
@@ -74,7 +74,7 @@ namespace CalnoTia {
                         socket = session.Client;
                         stream = session.GetStream();
                         // SessionConnected runs on the calling thread before connect returns.
-                        if(cn != null) cn(this, new SessionEventArgs(session, session.Connected));
+                        if(connectedHandlers != null) connectedHandlers(this, new SessionEventArgs(session, session.Connected));
                     }
                     else {
                         session.Close();
@@ -85,7 +85,7 @@ namespace CalnoTia {
                     if (session.Connected) {
                         socket = session.Client;
                         stream = session.GetStream();
-                        if(cn != null) cn(this, new SessionEventArgs(session, session.Connected));
+                        if(connectedHandlers != null) connectedHandlers(this, new SessionEventArgs(session, session.Connected));
                     }
                 }
                 return session.Connected;
@@ -114,7 +114,7 @@ namespace CalnoTia {
                         session.EndConnect(ar);
                         socket = session.Client;
                         stream = session.GetStream();
-                        if (cn != null) cn(this, new SessionEventArgs(session, session.Connected));
+                        if (connectedHandlers != null) connectedHandlers(this, new SessionEventArgs(session, session.Connected));
                     }
                     else {
                         session.Close();
@@ -132,13 +132,13 @@ namespace CalnoTia {
                         if (session.Connected) {
                             socket = session.Client;
                             stream = session.GetStream();
-                            if (cn != null) cn(this, new SessionEventArgs(session, session.Connected));
+                            if (connectedHandlers != null) connectedHandlers(this, new SessionEventArgs(session, session.Connected));
                         }
                     }
                     else {
                         socket = session.Client;
                         stream = session.GetStream();
-                        if (cn != null) cn(this, new SessionEventArgs(session, session.Connected));
+                        if (connectedHandlers != null) connectedHandlers(this, new SessionEventArgs(session, session.Connected));
                     }
                 }
                 return true;
