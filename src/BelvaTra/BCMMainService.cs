@@ -36,8 +36,8 @@ namespace BelvaTra
         /// 0 means no server address is set, 1 means the server is reachable, and 2 means it is set
         /// but unreachable. See UpdateServerState.
         /// </summary>
-        private int serverState = 0;
-        private int preServerState = 0;
+        private int serverState = BCConst.BCM_SERVER_STATE_UNKNOWN;
+        private int preServerState = BCConst.BCM_SERVER_STATE_UNKNOWN;
 
         private string regPath;
 
@@ -76,8 +76,8 @@ namespace BelvaTra
             settings = BCSingleton<SettingManager>.Get();
             deviceList = new DeviceListManager();
 
-            serverState = 0;
-            preServerState = 0;
+            serverState = BCConst.BCM_SERVER_STATE_UNKNOWN;
+            preServerState = BCConst.BCM_SERVER_STATE_UNKNOWN;
         }
 
         private void Init()
@@ -327,11 +327,11 @@ namespace BelvaTra
         {
             // Each call makes a blocking connection attempt whenever an address is set.
             if (settings.ServerAddress == "")
-                serverState = 0;
+                serverState = BCConst.BCM_SERVER_STATE_UNKNOWN;
             else if (TestServerConnection(settings.ServerAddress, settings.ServerPort) == true)
-                serverState = 1;
+                serverState = BCConst.BCM_SERVER_STATE_OK;
             else
-                serverState = 2;
+                serverState = BCConst.BCM_SERVER_STATE_ERROR;
             
             // The server view refreshes only when the state changes. preServerState is updated
             // after the handlers have run.

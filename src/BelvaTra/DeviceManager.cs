@@ -84,7 +84,7 @@ namespace BelvaTra
         {
             // Nothing starts unless ServerState is 1. The view is refreshed so the device row
             // reflects the refusal.
-            if (service.ServerState != 1)
+            if (service.ServerState != BCConst.BCM_SERVER_STATE_OK)
             {
                 BCSingleton<BCMMainService>.Get().UpdateDeviceView(SerialNumber);
                 return false;

@@ -179,7 +179,7 @@ namespace BelvaTra
         void service_deviceViewUpdated(object sender, DeviceEventArgs e)
         {
             pn_DeviceList.updateDeviceView(e.SerialNumber);
-            if (service.ServerState != 1)
+            if (service.ServerState != BCConst.BCM_SERVER_STATE_OK)
             {
                 startCheckServerTimer();
             }
@@ -609,7 +609,7 @@ namespace BelvaTra
         void timer_serverConn_Tick(object sender, EventArgs e)
         {
             service.UpdateServerState();
-            if (service.ServerState == 1)
+            if (service.ServerState == BCConst.BCM_SERVER_STATE_OK)
             {
                 timer_serverConn.Stop();
             }
@@ -619,7 +619,7 @@ namespace BelvaTra
         {
             timer_startup.Stop();
             service.UpdateServerState();
-            if (service.ServerState == 1 && service.DeviceCount > 0)
+            if (service.ServerState == BCConst.BCM_SERVER_STATE_OK && service.DeviceCount > 0)
             {
                 deviceConnectorIndex = 0;
                 timer_deviceConnector = new Timer();
@@ -638,7 +638,7 @@ namespace BelvaTra
             if (deviceConnectorIndex < service.DeviceCount)
             {
                 service.UpdateServerState();
-                if (service.ServerState == 1)
+                if (service.ServerState == BCConst.BCM_SERVER_STATE_OK)
                 {
                     String serialNumber = service.DeviceList[deviceConnectorIndex++].SerialNumber;
                     service.DeviceList.RunService(serialNumber);

@@ -22,7 +22,7 @@ namespace BelvaTra
         SettingManager()
         {
             this.ServerAddress = "";
-            this.ServerPort = 10090;
+            this.ServerPort = BCMConst.MDM_BACK_END_SERVER_PORT;
             this.UpdateCycle = 30;
         }
 
@@ -33,7 +33,7 @@ namespace BelvaTra
             this.ServerAddress = SettingManager.ReadRegString(regKey, BCMConst.SERVER_ADDR);
             // Missing or unparseable values fall back to 10090 and 30. A missing address reads as
             // "".
-            this.ServerPort = SettingManager.ReadRegInt(regKey, BCMConst.SERVER_PORT, 10090);
+            this.ServerPort = SettingManager.ReadRegInt(regKey, BCMConst.SERVER_PORT, BCMConst.MDM_BACK_END_SERVER_PORT);
             this.UpdateCycle = SettingManager.ReadRegInt(regKey, BCMConst.UPDATE_CYCLE, 30);
             regKey.Close();
         }
