@@ -41,8 +41,7 @@ namespace BelvaTra
         }
         public int RemovePort(int portId, int deviceId)
         {
-            int iRet = CYROVIAPortLib.RemovePort(portId, deviceId);
-            return iRet;
+            return CYROVIAPortLib.RemovePort(portId, deviceId);
         }
         public void SetOutputBufferSize(int portId, int outBufferSize)
         {

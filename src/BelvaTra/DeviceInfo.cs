@@ -1148,7 +1148,7 @@ namespace BelvaTra
                                     idx++;
                                     // This is a 16-bit value with the high byte first. Bytes 0x01
                                     // 0x80 give 1*256 + 128 = 384.
-                                    ssl = (int)cfgData[idx] * 256 + (int)cfgData[idx + 1];
+                                    ssl = cfgData[idx] * 256 + cfgData[idx + 1];
                                     jsonHelper.addKeyValue("power_off_time", (ssl).ToString());
                                     idx++;
                                     idx++;
@@ -1434,13 +1434,13 @@ namespace BelvaTra
             string subnetMask = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", lan_setting[idx++], lan_setting[idx++], lan_setting[idx++], lan_setting[idx++]);
             string gatewayAddr = string.Format("{0:d}.{1:d}.{2:d}.{3:d}", lan_setting[idx++], lan_setting[idx++], lan_setting[idx++], lan_setting[idx++]);
             // The port is stored high byte first, so 0x23 0x8C gives 35*256 + 140 = 9100.
-            int printerPort = (int)lan_setting[idx++] * 256 + (int)lan_setting[idx++];
+            int printerPort = lan_setting[idx++] * 256 + lan_setting[idx++];
             idx++;//skip dummy
             idx += 2;//skip ver
-            int nDHCP = (int)lan_setting[idx++];
+            int nDHCP = lan_setting[idx++];
             // Inactivity time in seconds is stored high byte first, so 0x0E 0x10 gives 14*256 + 16
             // = 3600.
-            int inactivityTime = (int)lan_setting[idx++] * 256 + (int)lan_setting[idx++];
+            int inactivityTime = lan_setting[idx++] * 256 + lan_setting[idx++];
             jsonHelper.addKeyValue("network_type", "ethernet");
             jsonHelper.addKeyValue("mac", macAddr);
             jsonHelper.addKeyValue("dhcp", nDHCP);
@@ -1839,11 +1839,11 @@ namespace BelvaTra
                     lan_setting[idx++], lan_setting[idx++]);
             sTemp += string.Format("\nGateway:{0:d}.{1:d}.{2:d}.{3:d}", lan_setting[idx++], lan_setting[idx++],
                     lan_setting[idx++], lan_setting[idx++]);
-            sTemp += string.Format("\nPrinter Port:{0:d}", (int)lan_setting[idx++] * 256 + (int)lan_setting[idx++]);
+            sTemp += string.Format("\nPrinter Port:{0:d}", lan_setting[idx++] * 256 + lan_setting[idx++]);
             sTemp += string.Format("\nDummy[1]:{0:x2}", lan_setting[idx++]);
             sTemp += string.Format("\nversion:{0:x2}.{1:x2}", lan_setting[idx++], lan_setting[idx++]);
             sTemp += string.Format("\nDHCP[1]:{0:d}", lan_setting[idx++]);
-            sTemp += string.Format("\nInactivity time:{0:d}sec", (int)lan_setting[idx++] * 256 + (int)lan_setting[idx++]);
+            sTemp += string.Format("\nInactivity time:{0:d}sec", lan_setting[idx++] * 256 + lan_setting[idx++]);
             sTemp += string.Format("\nHTTPS[1]:{0:d}", lan_setting[idx++]);
             sTemp += string.Format("\nDummy[2]:{0:x2}{1:x2}", lan_setting[idx++], lan_setting[idx++]);
 

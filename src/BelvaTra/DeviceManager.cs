@@ -1123,7 +1123,7 @@ namespace BelvaTra
             // plus the inquiry id.
             JsonHelper json = new JsonHelper();
             json.addKeyValue("network_type", "none");
-            json.addKeyValue("bes_inquiry_id", (object)inquiryId);
+            json.addKeyValue("bes_inquiry_id", inquiryId);
             return json.makeJsonString();
         }
 
@@ -1135,7 +1135,7 @@ namespace BelvaTra
             {
                 JsonHelper json = new JsonHelper();
                 json.addKeyValue("bt_usage", "n");
-                json.addKeyValue("bes_inquiry_id", (object)inquiryId);
+                json.addKeyValue("bes_inquiry_id", inquiryId);
                 return json.makeJsonString();
             }
 
@@ -1159,7 +1159,7 @@ namespace BelvaTra
             if ((devInfo.SupportInterface & 8) != 8)
             {
                 JsonHelper json = new JsonHelper();
-                json.addKeyValue("bes_inquiry_id", (object)inquiryId);
+                json.addKeyValue("bes_inquiry_id", inquiryId);
                 return json.makeJsonString();
             }
 
@@ -1302,7 +1302,7 @@ namespace BelvaTra
             {
                 JsonHelper json = new JsonHelper();
                 json.addKeyValue("snmp", "n");
-                json.addKeyValue("bes_inquiry_id", (object)inquiryId);
+                json.addKeyValue("bes_inquiry_id", inquiryId);
                 return json.makeJsonString();
             }
 

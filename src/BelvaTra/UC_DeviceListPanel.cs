@@ -227,7 +227,7 @@ namespace BelvaTra
                     if (c.GetType() != typeof(UC_DeviceView))
                         continue;
 
-                    if (((DeviceInfo)((UC_DeviceView)c).Tag).SerialNumber == serialNumber)
+                    if (((DeviceInfo)c.Tag).SerialNumber == serialNumber)
                     {
                         ((UC_DeviceView)c).updateDeviceView();
                         UC_DeviceView card = (UC_DeviceView)c;
@@ -305,7 +305,7 @@ namespace BelvaTra
                         continue;
 
                     // The first match wins and ends the search.
-                    if (((DeviceInfo)((UC_DeviceView)c).Tag).SerialNumber == serialNumber)
+                    if (((DeviceInfo)c.Tag).SerialNumber == serialNumber)
                     {
                         removeControl = c;
                         break;

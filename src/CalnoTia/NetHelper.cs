@@ -40,8 +40,7 @@ namespace CalnoTia
         /// </summary>
         public static bool TryIpParse(string ipString)
         {
-            var parseResult = IPAddress.TryParse(ipString, out IPAddress _);
-            return parseResult;
+            return IPAddress.TryParse(ipString, out IPAddress _);
         }
 
         /// <summary>
