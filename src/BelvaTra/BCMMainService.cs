@@ -97,15 +97,6 @@ namespace BelvaTra
                 TestMode = true;
                 SupportMultiDevice = true;
             }
-
-            #region for test
-            string productName = Application.ProductName;
-            if (TestMode)
-            {
-                string testModeProduct = Process.GetCurrentProcess().MainModule.FileName.Replace(".exe", "");
-                testModeProduct = testModeProduct.Substring(testModeProduct.LastIndexOf(@"\") + 1);
-            }
-            #endregion
         }
 
         private void SetRegPath()
