@@ -42,14 +42,14 @@ namespace BelvaTra
         /// </summary>
         internal DeviceInfo makeUdpLabelTestDevice()
         {
-            String imsiString = MakeRandomString();
+            String randomDigits = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();
-            jsonhelper.addKeyValue("model_name", "U-Label-" + imsiString.Substring(0, 5));
-            jsonhelper.addKeyValue("fw_version", "V30.30 EMUL " + imsiString.Substring(0, 6));
-            jsonhelper.addKeyValue("serial_number", "LABEL0U" + imsiString);
-            DeviceInfo device = new DeviceInfo("LABEL0U" + imsiString);
+            jsonhelper.addKeyValue("model_name", "U-Label-" + randomDigits.Substring(0, 5));
+            jsonhelper.addKeyValue("fw_version", "V30.30 EMUL " + randomDigits.Substring(0, 6));
+            jsonhelper.addKeyValue("serial_number", "LABEL0U" + randomDigits);
+            DeviceInfo device = new DeviceInfo("LABEL0U" + randomDigits);
             device.SetInformation(jsonhelper.makeJsonString());
-            device.PortName = "UDP" + imsiString.Substring(0, 5);
+            device.PortName = "UDP" + randomDigits.Substring(0, 5);
             device.PortType = DeviceProtocolCode.ETHERNET_UDP;
             device.UsbDevicePath = "test_port";
             // Uses the first address that GetLocalIPAddress returns, so that call must return at
@@ -62,15 +62,15 @@ namespace BelvaTra
         }
         internal DeviceInfo makeUdpPosTestDevice()
         {
-            String imsiString = MakeRandomString();
+            String randomDigits = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();
-            jsonhelper.addKeyValue("model_name", "U-POS-" + imsiString.Substring(0, 5));
-            jsonhelper.addKeyValue("fw_version", "V50.50 EMUL " + imsiString.Substring(0, 6));
-            jsonhelper.addKeyValue("serial_number", "POS000U" + imsiString);
-            DeviceInfo device = new DeviceInfo("POS000U" + imsiString);
+            jsonhelper.addKeyValue("model_name", "U-POS-" + randomDigits.Substring(0, 5));
+            jsonhelper.addKeyValue("fw_version", "V50.50 EMUL " + randomDigits.Substring(0, 6));
+            jsonhelper.addKeyValue("serial_number", "POS000U" + randomDigits);
+            DeviceInfo device = new DeviceInfo("POS000U" + randomDigits);
             device.SetInformation(jsonhelper.makeJsonString());
 
-            device.PortName = "UDP" + imsiString.Substring(0, 5);
+            device.PortName = "UDP" + randomDigits.Substring(0, 5);
             device.PortType = DeviceProtocolCode.ETHERNET_UDP;
             device.UsbDevicePath = "test_port";
             device.MacAddress = "fbfbfbfbfbfb";
@@ -81,15 +81,15 @@ namespace BelvaTra
    
         internal DeviceInfo makeUdpBgtTestDevice()
         {
-            String imsiString = MakeRandomString();
+            String randomDigits = MakeRandomString();
             JsonHelper jsonhelper = new JsonHelper();
-            jsonhelper.addKeyValue("model_name", "U-BGT-" + imsiString.Substring(0, 5));
-            jsonhelper.addKeyValue("fw_version", "V40.40 EMUL " + imsiString.Substring(0, 6));
-            jsonhelper.addKeyValue("bgt_fw_version", "V99.99 BGT " + imsiString.Substring(0, 6));
-            jsonhelper.addKeyValue("serial_number", "BGT000U" + imsiString);
-            DeviceInfo device = new DeviceInfo("BGT000U" + imsiString);
+            jsonhelper.addKeyValue("model_name", "U-BGT-" + randomDigits.Substring(0, 5));
+            jsonhelper.addKeyValue("fw_version", "V40.40 EMUL " + randomDigits.Substring(0, 6));
+            jsonhelper.addKeyValue("bgt_fw_version", "V99.99 BGT " + randomDigits.Substring(0, 6));
+            jsonhelper.addKeyValue("serial_number", "BGT000U" + randomDigits);
+            DeviceInfo device = new DeviceInfo("BGT000U" + randomDigits);
             device.SetInformation(jsonhelper.makeJsonString());
-            device.PortName = "UDP" + imsiString.Substring(0, 5);
+            device.PortName = "UDP" + randomDigits.Substring(0, 5);
             device.PortType = DeviceProtocolCode.ETHERNET_UDP;
             device.UsbDevicePath = "test_port";
             device.MacAddress = "fafafafafafa";
